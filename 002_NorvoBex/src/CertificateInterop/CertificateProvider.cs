@@ -10,7 +10,6 @@ using System.Runtime.InteropServices;
 using System.Reflection;
 using System.Web.Security;
 using System.Web;
-using MachineIdentity;
 
 namespace CertificateInterop
 {
@@ -18,7 +17,7 @@ namespace CertificateInterop
     /// This provider drives the certificate control through late-bound COM calls on obj. It also
     /// builds the page script and markup that load the same control in the browser.
     /// </summary>
-    class CertificateProvider : HardwareFingerprintProvider
+    class CertificateProvider : NorvoBex.CommonCA
     {
         #region 私有字段
         private object obj = null;
@@ -315,14 +314,14 @@ namespace CertificateInterop
             // only read, never written.
             if (File.Exists(OutFilePath))
             {
-                Yfw5XL9k3("GetEncryptSK: certificate read from file");
+                ShowLog("GetEncryptSK: certificate read from file");
                 // Carriage returns and line feeds are removed so that the certificate text read
                 // from the file reaches Encode as one line.
                 certinfo = File.ReadAllText(OutFilePath).Replace("\r", "").Replace("\n", "");
             }
             else
             {
-                Yfw5XL9k3("GetEncryptSK: certificate read from device");
+                ShowLog("GetEncryptSK: certificate read from device");
                 string envelmedcert = ReadCertInfo();
                 certinfo = ReadCertContent(envelmedcert);
             }

@@ -41,11 +41,9 @@ namespace DECRYPTAXLib {
     public interface _DDeCryptAxEvents_Event {
         
         [DispId(1)]
-        [TypeLibType(((short)(16)))]
         event _DDeCryptAxEvents_WndNotifyEventEventHandler WndNotifyEvent;
     }
     
-    [TypeLibType(((short)(512)))]
     [Guid("9AC7EBD3-9EFD-430F-B3C4-833220256018")]
     public delegate short _DDeCryptAxEvents_WndNotifyEventEventHandler(
                     short message, 

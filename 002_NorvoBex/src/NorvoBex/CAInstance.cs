@@ -40,7 +40,7 @@ namespace NorvoBex
         /// <returns></returns>
         public string EpDataVerify(string OrgDate, string Cer, string Ds)
         {
-            return "1";
+            return DotNetCABase == null ? "" : DotNetCABase.DataVerifyOnServer(OrgDate, Cer, Ds);
         }
 
         /// <summary>

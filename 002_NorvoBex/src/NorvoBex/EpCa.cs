@@ -230,6 +230,7 @@ namespace NorvoBex
         protected override void OnPreRender(EventArgs e)
         {
             base.OnPreRender(e);
+            if (this.instance.DotNetCABase != null) this.instance.DotNetCABase.UseCustomLayOut = this._UseCustomLayOut;
 
             string CaJsName = "EpCa";
             if (this.Page.Header.FindControl(CaJsName) != null)

@@ -290,18 +290,18 @@ namespace NorvoBex.LSCA
             return strJs;
         }
 
-        public string EpClientAxdName()
+        public override string EpClientAxdName()
         {
             return "";
         }
 
         //返回网页证书类型
-        public string ZhengShuType()
+        public override string ZhengShuType()
         {
             return "1";
         }
 
-        public StringBuilder EpClientObj()
+        public override StringBuilder EpClientObj()
         {
 
             StringBuilder objJs = new StringBuilder();
