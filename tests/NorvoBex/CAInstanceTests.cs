@@ -160,6 +160,7 @@ public class CAInstanceTests
         Assert.Contains("EpCaObj.prototype.CAType = '36';", html);
         Assert.Contains("id='LSDCA'", html);
         Assert.Equal(!custom, html.Contains("$$('ca1_SN').value=rtn"));
+        Assert.Equal(!custom, html.Contains("GetCertUnitName();$$('ca1_CN').value=rtn"));
         Assert.Equal(!custom, html.Contains("id=\"ca1_SN\""));
     }
 

@@ -231,7 +231,7 @@ namespace NorvoBex.LSCA
         /// <summary>
         /// Writes EpCaObj methods that find controls by the ids EpClientObj writes ('LSDCA',
         /// 'CFAx'). 'iWebOA' is not written by EpClientObj. When UseCustomLayOut is false, each
-        /// read also stores its result in the element with id '[PID]SN'.
+        /// read also stores its result in its hidden field ('[PID]SN', '[PID]CN', ...).
         /// </summary>
         public override StringBuilder EpClientJS()
         {
@@ -262,17 +262,15 @@ namespace NorvoBex.LSCA
             }
             else
             {
-                // Every read in this branch also overwrites '[PID]SN', so that element always
-                // holds the latest value read.
                 strJs.AppendLine("EpCaObj.prototype.InitClientCert = function(){ var rtn= $$('LSDCA').SelectCert(1); $$('[PID]SN').value=rtn;return rtn;}");
                 strJs.AppendLine("EpCaObj.prototype.ClientSignCertSN = function() { try{ $$('LSDCA').SelectCert(1); var rtn= $$('LSDCA').GetCertSN();$$('[PID]SN').value=rtn;return rtn;}catch(ex){ThrowEx('读取证书序列号信息出现异常，请检查锁是否插好!');}}");
-                strJs.AppendLine("EpCaObj.prototype.ClientSignCertCN = function() { try{ var rtn= $$('LSDCA').GetCertUnitName();$$('[PID]SN').value=rtn;return rtn;}catch(ex){ThrowEx('读取使用者信息出现异常，请检查锁是否插好!');}}");
-                strJs.AppendLine("EpCaObj.prototype.SignCert = function() { try{ $$('LSDCA').SelectCert(1); var rtn= $$('LSDCA').GetCertConext();$$('[PID]SN').value=rtn;return rtn;}catch(ex){ThrowEx('读取签名证书信息出现异常，请检查锁是否插好!');}}");
-                strJs.AppendLine("EpCaObj.prototype.EncCert = function() { try{ $$('LSDCA').SelectCert(2); var rtn= $$('LSDCA').GetCertConext();$$('[PID]SN').value=rtn;return rtn;}catch(ex){ThrowEx('读取加密证书信息出现异常，请检查锁是否插好!');}}");
-                strJs.AppendLine("EpCaObj.prototype.CertSubjectKeyID = function () { try{$$('LSDCA').SelectCert(2); var rtn= $$('LSDCA').GetCertKeyID(); $$('[PID]SN').value=rtn;return rtn;}catch(ex){ThrowEx('读取使用者密钥标识符信息出现异常，请检查锁是否插好!');}}");
-                strJs.AppendLine("EpCaObj.prototype.DeviceNum = function () { try{ var rtn= $$('CFAx').ReadSerial(4);$$('[PID]SN').value=rtn;return rtn;}catch(ex){ThrowEx('读取设备唯一标识符信息出现异常，请检查锁是否插好!');}}");
-                strJs.AppendLine("EpCaObj.prototype.QianZhangInfo = function () { try{ var rtn= $$('CFAx').ReadSealInfo();$$('[PID]SN').value=rtn;return rtn;}catch(ex){ThrowEx('读取签章信息出现异常，请检查锁是否插好!');}}");
-                strJs.AppendLine("EpCaObj.prototype.CertYouXiaoQi = function () { try{ var rtn=$$('LSDCA').GetCertValidDate();$$('[PID]SN').value=rtn;return rtn;}catch(ex){ThrowEx('读取有效期信息出现异常，请检查锁是否插好!');}}");
+                strJs.AppendLine("EpCaObj.prototype.ClientSignCertCN = function() { try{ var rtn= $$('LSDCA').GetCertUnitName();$$('[PID]CN').value=rtn;return rtn;}catch(ex){ThrowEx('读取使用者信息出现异常，请检查锁是否插好!');}}");
+                strJs.AppendLine("EpCaObj.prototype.SignCert = function() { try{ $$('LSDCA').SelectCert(1); var rtn= $$('LSDCA').GetCertConext();$$('[PID]PublicKey').value=rtn;return rtn;}catch(ex){ThrowEx('读取签名证书信息出现异常，请检查锁是否插好!');}}");
+                strJs.AppendLine("EpCaObj.prototype.EncCert = function() { try{ $$('LSDCA').SelectCert(2); var rtn= $$('LSDCA').GetCertConext();$$('[PID]EPublicKey').value=rtn;return rtn;}catch(ex){ThrowEx('读取加密证书信息出现异常，请检查锁是否插好!');}}");
+                strJs.AppendLine("EpCaObj.prototype.CertSubjectKeyID = function () { try{$$('LSDCA').SelectCert(2); var rtn= $$('LSDCA').GetCertKeyID(); $$('[PID]CK').value=rtn;return rtn;}catch(ex){ThrowEx('读取使用者密钥标识符信息出现异常，请检查锁是否插好!');}}");
+                strJs.AppendLine("EpCaObj.prototype.DeviceNum = function () { try{ var rtn= $$('CFAx').ReadSerial(4);$$('[PID]DeviceNum').value=rtn;return rtn;}catch(ex){ThrowEx('读取设备唯一标识符信息出现异常，请检查锁是否插好!');}}");
+                strJs.AppendLine("EpCaObj.prototype.QianZhangInfo = function () { try{ var rtn= $$('CFAx').ReadSealInfo();$$('[PID]QZ').value=rtn;return rtn;}catch(ex){ThrowEx('读取签章信息出现异常，请检查锁是否插好!');}}");
+                strJs.AppendLine("EpCaObj.prototype.CertYouXiaoQi = function () { try{ var rtn=$$('LSDCA').GetCertValidDate();$$('[PID]YXQ').value=rtn;return rtn;}catch(ex){ThrowEx('读取有效期信息出现异常，请检查锁是否插好!');}}");
                 strJs.AppendLine("EpCaObj.prototype.ReadQianZhangInfo = function (xh){ try{ return null; }catch(ex){ThrowEx('读取指定签章信息出现异常，请检查锁是否插好!');}}");
                 strJs.AppendLine("EpCaObj.prototype.SignData = function (OrgData){ try{ return $$('LSDCA').SignData(OrgData,0); }catch(ex){ThrowEx('数据签名出现异常，请检查锁是否插好!');}}");
                 strJs.AppendLine("EpCaObj.prototype.VerifyData = function (OrgData, SingCerInfo, SinInfo){ try{ var rtn= $$('LSDCA').DataVerify(OrgData, '', SinInfo, 1, 0, 0, 0);if(rtn==0){return '验签成功！';}else{ return '验签失败！';}}catch(ex){ThrowEx('数据验签出现异常!');}}");
