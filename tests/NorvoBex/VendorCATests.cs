@@ -63,6 +63,19 @@ namespace Security.Tests.Vendor
             });
         }
 
+        // JLCA envelopes to the key's certificate when no certificate file is given.
+        [Fact]
+        public void Jlca_EnvelopeWithoutCertFile_Opens()
+        {
+            Sta(() =>
+            {
+                CABase ca = new CAInstance((int)CACategory.JLCA).DotNetCABase;
+                ca.CAInit((int)CACategory.JLCA);
+                string sk = ca.GetEncryptSK("MTIzNDU2Nzg5MA==", "");
+                Assert.Equal("MTIzNDU2Nzg5MA==", ca.GetDecryptSK(sk));
+            });
+        }
+
         // FSCA verifies on the gateway named by appSettings CAVerifyURL and has no catch: with
         // nothing listening there, the proxy's WebException reaches the caller.
         [Fact]

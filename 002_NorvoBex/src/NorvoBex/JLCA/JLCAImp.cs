@@ -233,7 +233,7 @@ namespace NorvoBex.JLCA
 		public override string GetEncryptSK(string strData, string strCertPath)
 		{
 			string result = "";
-			if ((new FileInfo(strCertPath)).Exists)
+			if (File.Exists(strCertPath))
 			{
 				ShowLog("\tJLCA使用软证书加密");
 				string backcertStr = System.IO.File.ReadAllText(strCertPath).Replace("-----BEGIN CERTIFICATE-----", "").Replace("-----END CERTIFICATE-----", "");
