@@ -125,6 +125,11 @@ namespace Security.Tests.EpCa
         [Fact]
         public void IsCurrentDanWeiComparesTheSessionsDanWeiNameWithCN()
         {
+            OwnDomain.Run(CompareDanWei);
+        }
+
+        static void CompareDanWei()
+        {
             HttpContext context = new HttpContext(new HttpRequest("", "http://127.0.0.1/", ""), new HttpResponse(TextWriter.Null));
             SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("s", new SessionStateItemCollection(),
                 new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));

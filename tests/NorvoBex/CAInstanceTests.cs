@@ -142,6 +142,21 @@ public class CAInstanceTests
     [InlineData(true)]
     public void EpCa_HandsUseCustomLayOutToTheCA(bool custom)
     {
+        OwnDomain.Run(custom ? (CrossAppDomainDelegate)RenderCustomLayOut : RenderDefaultLayOut);
+    }
+
+    static void RenderDefaultLayOut()
+    {
+        Render(false);
+    }
+
+    static void RenderCustomLayOut()
+    {
+        Render(true);
+    }
+
+    static void Render(bool custom)
+    {
         StringWriter response = new StringWriter();
         EpCaPage page = new EpCaPage();
         page.Ca.ID = "ca1";

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
-using System.Runtime.ExceptionServices;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading;
 using NorvoBex;
@@ -12,37 +11,13 @@ namespace Security.Tests.Vendor
 {
     public class VendorCATests
     {
-        // Runs the action on an STA thread, as the CA code's host forms expect.
-        static void Sta(Action action)
-        {
-            Exception error = null;
-            Thread thread = new Thread(() =>
-            {
-                try
-                {
-                    action();
-                }
-                catch (Exception ex)
-                {
-                    error = ex;
-                }
-            });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            thread.Join();
-            if (error != null)
-            {
-                ExceptionDispatchInfo.Capture(error).Throw();
-            }
-        }
-
         // The CA jobs of an Imp that drives a key control, on the stand-in's test key.
         [Theory]
         [InlineData(CACategory.SDLYCA)]
         [InlineData(CACategory.SZCA)]
         public void KeyJobs_SignVerifyEnvelopeOpen(CACategory type)
         {
-            Sta(() =>
+            Sta.Run(() =>
             {
                 CABase ca = new CAInstance((int)type).DotNetCABase;
                 Assert.Equal(1, ca.CAInit((int)type));
@@ -67,7 +42,7 @@ namespace Security.Tests.Vendor
         [Fact]
         public void Jlca_EnvelopeWithoutCertFile_Opens()
         {
-            Sta(() =>
+            Sta.Run(() =>
             {
                 CABase ca = new CAInstance((int)CACategory.JLCA).DotNetCABase;
                 ca.CAInit((int)CACategory.JLCA);

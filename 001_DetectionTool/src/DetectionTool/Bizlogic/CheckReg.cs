@@ -22,8 +22,8 @@ namespace DetectionTool.Bizlogic
         }
 
         /// <summary>
-        /// Returns true only when reading the policy key throws. Every branch that completes
-        /// returns false.
+        /// Returns true when DisableRegistryTools is set to anything but "0", or when reading the
+        /// policy key throws; otherwise false.
         /// </summary>
         public virtual bool regIslocked()
         {
@@ -44,7 +44,7 @@ namespace DetectionTool.Bizlogic
                 }
                 else if (rSubKey.GetValue("DisableRegistryTools").ToString() != "0")
                 {
-                    return false;
+                    return true;
                 }
                 else
                 {

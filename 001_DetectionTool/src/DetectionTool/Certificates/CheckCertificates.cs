@@ -30,7 +30,7 @@ namespace DetectionTool.Certificates
                     string Region = ConfigurationManager.AppSettings["地区"];
                     // Looks up a subclass named after the configured region in this namespace; if
                     // none exists, the base checks are used.
-                    string myClassType = "DetectionTool.CheckCertificates." + Region;
+                    string myClassType = "DetectionTool.Certificates." + Region;
 
                     //得到动态数据类型
                     Type myType = myAssembky.GetType(myClassType);
