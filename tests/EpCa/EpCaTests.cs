@@ -93,6 +93,9 @@ namespace Security.Tests.EpCa
             Assert.DoesNotContain("IsInstall", html);
             Assert.DoesNotContain("ReadWhitKey", html);
             Assert.DoesNotContain("ReadBlueKey", html);
+            // the seal server's settings of web.config, in the scripts of the CA types that read them
+            Assert.Contains("var ip='127.0.0.1';var port='18084';", site.Get("Default.aspx?CAType=" + (int)CACategory.ZALROVEL));
+            Assert.Contains("Ep_InitCloudStamp('http://127.0.0.1:18084/','example','example','example',signsn)", site.Get("Default.aspx?CAType=" + (int)CACategory.ZJSNCA));
         }
 
         [Fact]
