@@ -427,7 +427,7 @@ namespace CertificateAuthClient
                 string str7 = StringTable.GetString(901376);
                 invokeAttr = BindingFlags.InvokeMethod;
                 object obj8 = this.caComponent;
-                args = new object[] { StringTable.GetString(462776), 1, "" };
+                args = new object[] { StringTable.GetString(463146), 1, "" };
                 str = type4.InvokeMember(str7, invokeAttr, null, obj8, args).ToString();
             }
             else
