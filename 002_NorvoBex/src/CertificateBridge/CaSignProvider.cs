@@ -203,6 +203,7 @@ namespace CertificateBridge
             }
             catch (Exception)
             {
+                this.userPin = "";
                 return "";
             }
         }
@@ -213,9 +214,9 @@ namespace CertificateBridge
             try
             {
                 CertificateCollectionXClass clazz = new CertificateCollectionXClass();
-                this.signCertificate = clazz.CreateCertificateBase64(cert);
+                CertificateX verifyCertificate = clazz.CreateCertificateBase64(cert);
                 this.base64 = new Base64XClass();
-                return (!(this.signCertificate.PKCS1Verify(signData, this.base64.EncodeString(txt)) != 0) ? ResourceStrings.StringTable.GetString(4098) : ResourceStrings.StringTable.GetString(968));
+                return (!(verifyCertificate.PKCS1Verify(signData, this.base64.EncodeString(txt)) != 0) ? ResourceStrings.StringTable.GetString(4098) : ResourceStrings.StringTable.GetString(968));
             }
             catch
             {
@@ -266,8 +267,8 @@ namespace CertificateBridge
                     certContent = certContent.Replace(ResourceStrings.StringTable.GetString(10510), "");
                     this.base64 = new Base64XClass();
                     CertificateCollectionXClass clazz = new CertificateCollectionXClass();
-                    this.encryptCertificate = clazz.CreateCertificateBase64(certContent);
-                    str = this.encryptCertificate.EnvSeal(this.base64.EncodeString(sessionKey));
+                    CertificateX recipientCertificate = clazz.CreateCertificateBase64(certContent);
+                    str = recipientCertificate.EnvSeal(this.base64.EncodeString(sessionKey));
                 }
                 else
                 {
