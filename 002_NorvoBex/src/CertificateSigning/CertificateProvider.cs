@@ -234,9 +234,9 @@ namespace CertificateSigning
 			try
 			{
 				CertificateCollectionXClass certificateCollectionXClass = new CertificateCollectionXClass();
-				this.signCertificate = certificateCollectionXClass.CreateCertificateBase64(CertSzOID_X509_CERT);
+				CertificateX certificateX = certificateCollectionXClass.CreateCertificateBase64(CertSzOID_X509_CERT);
 				this.base64 = new Base64XClass();
-				result = ((this.signCertificate.PKCS1Verify(signData, this.base64.EncodeString(certData)) == 0) ? "假" : "真");
+				result = ((certificateX.PKCS1Verify(signData, this.base64.EncodeString(certData)) == 0) ? "假" : "真");
 			}
 			catch
 			{
@@ -250,7 +250,10 @@ namespace CertificateSigning
 			string result;
 			try
 			{
-				result = "真";
+				CertificateCollectionXClass certificateCollectionXClass = new CertificateCollectionXClass();
+				CertificateX certificateX = certificateCollectionXClass.CreateCertificateBase64(CertSzOID_X509_CERT);
+				Base64XClass base64XClass = new Base64XClass();
+				result = ((certificateX.PKCS1Verify(clinetSignData, base64XClass.EncodeString(signData)) == 0) ? "假" : "真");
 			}
 			catch (Exception ex)
 			{
@@ -276,8 +279,8 @@ namespace CertificateSigning
 				certData = certData.Replace("\n", "");
 				this.base64 = new Base64XClass();
 				CertificateCollectionXClass certificateCollectionXClass = new CertificateCollectionXClass();
-				this.encryptCertificate = certificateCollectionXClass.CreateCertificateBase64(certData);
-				result = this.encryptCertificate.EnvSeal(this.base64.EncodeString(PlainSessionKey));
+				CertificateX certificateX = certificateCollectionXClass.CreateCertificateBase64(certData);
+				result = certificateX.EnvSeal(this.base64.EncodeString(PlainSessionKey));
 			}
 			else
 			{
@@ -334,7 +337,7 @@ namespace CertificateSigning
 		public override StringBuilder EpClientJS()
 		{
 			StringBuilder stringBuilder = new StringBuilder();
-			string text = HttpContext.Current.Request.ApplicationPath + "/epclient_GDCA.js?version=" + DateTime.Now.Millisecond + "&dxd=3";
+			string text = HttpContext.Current.Request.ApplicationPath.TrimEnd('/') + "/epclient_GDCA.js?version=" + DateTime.Now.Millisecond + "&dxd=3";
 			if (this.UseCustomLayOut)
 			{
 				stringBuilder.AppendLine("var g_p11Module = \"\";");
@@ -379,13 +382,13 @@ namespace CertificateSigning
 				stringBuilder.AppendLine("var g_encryptedSessionKey  = \"\";");
 				stringBuilder.AppendLine("document.write('<script src=\"" + text + "\"><' + '/script>');");
 				stringBuilder.AppendLine("function writeEpClientObj(){");
-				stringBuilder.AppendLine("\tdocument.write('<OBJECT xmlns:msdt=\"urn:schemas-microsoft-com:datatypes\" id=\"epClientCtl_GDCA" + text + "\" classid=\"clsid:141D860E-6E9D-4C64-88B9-ED45918F53F5\"></OBJECT>');");
+				stringBuilder.AppendLine("\tdocument.write('<OBJECT xmlns:msdt=\"urn:schemas-microsoft-com:datatypes\" id=\"epClientCtl_GDCA\" classid=\"clsid:141D860E-6E9D-4C64-88B9-ED45918F53F5\"></OBJECT>');");
 				stringBuilder.AppendLine("}");
 				stringBuilder.AppendLine("function loadCertWin(){");
 				stringBuilder.AppendLine("\twindow.open(\"" + text + "\",\"loadCertWinGDCA\",\"toolbar=no, menubar=no,scrollbars=no,resizable=no,location=no, status=no\",true);");
 				stringBuilder.AppendLine("}");
 				stringBuilder.AppendLine("function setInnerHTML(){");
-				stringBuilder.AppendLine("\tdocument.getElementById(\"DivEpClientObj\").innerHTML='<OBJECT xmlns:msdt=\"urn:schemas-microsoft-com:datatypes\" id=\"epClientCtl_GDCA" + text + "\" classid=\"clsid:141D860E-6E9D-4C64-88B9-ED45918F53F5\"></OBJECT>';");
+				stringBuilder.AppendLine("\tdocument.getElementById(\"DivEpClientObj\").innerHTML='<OBJECT xmlns:msdt=\"urn:schemas-microsoft-com:datatypes\" id=\"epClientCtl_GDCA\" classid=\"clsid:141D860E-6E9D-4C64-88B9-ED45918F53F5\"></OBJECT>';");
 			}
 			return stringBuilder;
 		}
