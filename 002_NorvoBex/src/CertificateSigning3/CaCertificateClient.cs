@@ -71,7 +71,7 @@ namespace CertificateSigning3
 					// first entry that equals the entry right after it is kept. If no two adjacent
 					// entries match, CertContent keeps whatever value it held before.
 					string[] parts = Regex.Split(certResult.ToString(), ResourceStrings.StringTable.GetString(114732), RegexOptions.IgnoreCase);
-					for (int l = 0; l < parts.Length; l++)
+					for (int l = 0; l < parts.Length - 1; l++)
 					{
 						if (parts[l] == parts[l + 1])
 						{
