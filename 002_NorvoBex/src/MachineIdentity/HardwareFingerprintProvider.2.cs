@@ -234,6 +234,13 @@ namespace MachineIdentity
 				if(!CryptAcquireContextW(ref hProv, null, null, PrimaryProviderType, wP8xIdaad) )
 					CryptAcquireContextW(ref hProv, null, null, EncryptionFlags, wP8xIdaad);
 
+				if (hProv == IntPtr.Zero)
+				{
+					fs.Close();
+					fs2.Close();
+					return "生成加密信封失败";
+				}
+
 				WriteLogFile("==========座加密机链接完成==========");
 
 				IntPtr hHash = IntPtr.Zero;
@@ -250,6 +257,14 @@ namespace MachineIdentity
 
 				CryptDestroyHash(hHash);
 
+				if (hKey == IntPtr.Zero)
+				{
+					CryptReleaseContext(hProv, 0);
+					fs.Close();
+					fs2.Close();
+					return "生成加密信封失败";
+				}
+
 
 				int CommBufLen = 777;
 				byte[] DataBuf = new byte[CommBufLen];
@@ -258,7 +273,7 @@ namespace MachineIdentity
                 int FileDataLen = 0;
 				long FileLen = new FileInfo(fSrcFile).Length;
 				UpdateProgressBar("加密文件开始", (decimal)20);
-				FileStream filestream = File.Open(fSrcFile, FileMode.Open);
+				FileStream filestream = File.Open(fSrcFile, FileMode.Open, FileAccess.Read, FileShare.Read);
 
                 int i2 = 0;
 				do
