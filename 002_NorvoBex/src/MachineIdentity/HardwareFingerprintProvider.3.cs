@@ -184,8 +184,8 @@ namespace MachineIdentity
                 IntPtr hProv = IntPtr.Zero;
                 base.Trace("开始获取CryptAcquireContext句柄");
                 // Each CryptAcquireContextW call is tried with the next flag set only when the
-                // previous one fails. If the last call also fails, hProv stays zero and the later
-                // Crypt calls get a zero handle.
+                // previous one fails. If the last call also fails, hProv stays zero and the method
+                // stops before any payload is written.
                 if (CryptAcquireContextW(ref hProv, null, null, PrimaryProviderType, 0) == false)
                 {
                     if (CryptAcquireContextW(ref hProv, null, null, PrimaryProviderType, CryptFlags) == false)
@@ -199,13 +199,20 @@ namespace MachineIdentity
                         }
                     }
                 }
+                if (hProv == IntPtr.Zero)
+                {
+                    Fs.Close();
+                    Fs2.Close();
+                    base.Trace("获取CryptAcquireContext句柄失败");
+                    return "签名出错";
+                }
 
                 base.Trace("获取CryptAcquireContext句柄成功");
                 IntPtr hKey = IntPtr.Zero;
                 IntPtr hHash = IntPtr.Zero;
                 // The key is derived from a hash of the 128 random bytes. The same guid is later
                 // passed to DecryptFile, which must derive the same key to read the bundle back.
-                CryptCreateHash(hProv, HashAlgorithmId, 0, 0, ref hHash);
+                bool keyOk = CryptCreateHash(hProv, HashAlgorithmId, 0, 0, ref hHash);
                 var rngSource = new byte[128];
                 // Every character is an ASCII hex digit, so the cast to byte keeps its value.
                 // guid.Length must stay at most 128 or the index runs past rngSource.
@@ -213,9 +220,18 @@ namespace MachineIdentity
                 {
                     rngSource[i] = (byte)guid[i];
                 }
-                CryptHashData(hHash, rngSource, (uint)rngSource.Length, 0);
-                CryptDeriveKey(hProv, KeyAlgorithmId, hHash, 0, ref hKey);
+                keyOk = keyOk && CryptHashData(hHash, rngSource, (uint)rngSource.Length, 0);
+                keyOk = keyOk && CryptDeriveKey(hProv, KeyAlgorithmId, hHash, 0, ref hKey);
                 CryptDestroyHash(hHash);
+                if (!keyOk)
+                {
+                    if (hKey != IntPtr.Zero) CryptDestroyKey(hKey);
+                    CryptReleaseContext(hProv, 0);
+                    Fs.Close();
+                    Fs2.Close();
+                    base.Trace("生成加密密钥失败");
+                    return "签名出错";
+                }
 
                 // Reads take 768 bytes into a 777-byte buffer. The 9 spare bytes give CryptEncrypt
                 // room to add padding on the final call, and BLOCK_SIZE is passed as the buffer's
@@ -226,7 +242,7 @@ namespace MachineIdentity
                 int count = 0;
                 int total = 0;
                 long _totalBytes = new System.IO.FileInfo(oriFilePath).Length;
-                FileStream Fs1 = File.Open(oriFilePath, FileMode.Open);
+                FileStream Fs1 = File.Open(oriFilePath, FileMode.Open, FileAccess.Read, FileShare.Read);
                 do
                 {
                     // 768 is a multiple of 3, 8 and 16. Full chunks therefore encrypt to the same
@@ -242,10 +258,21 @@ namespace MachineIdentity
                     total += count;
                     // Only the chunk that brings total up to the file length is encrypted with the
                     // final flag, which is the one call that pads and closes the cipher stream.
+                    bool encOk;
                     if (total < _totalBytes)
-                        CryptEncrypt(hKey, IntPtr.Zero, false, 0, buff, ref count, BLOCK_SIZE);
+                        encOk = CryptEncrypt(hKey, IntPtr.Zero, false, 0, buff, ref count, BLOCK_SIZE);
                     else
-                        CryptEncrypt(hKey, IntPtr.Zero, true, 0, buff, ref count, BLOCK_SIZE); // 文件读完
+                        encOk = CryptEncrypt(hKey, IntPtr.Zero, true, 0, buff, ref count, BLOCK_SIZE); // 文件读完
+                    if (!encOk)
+                    {
+                        Fs1.Close();
+                        Fs.Close();
+                        Fs2.Close();
+                        CryptDestroyKey(hKey);
+                        CryptReleaseContext(hProv, 0);
+                        base.Trace("加密文件数据失败");
+                        return "签名出错";
+                    }
                     count = NorvoBex.ComFunction.Base64Enc(buff, buff2, count);
                     Fs2.Write(buff2, 0, count);
                     // The same Base64 text also goes to the temp file, whose hash becomes
