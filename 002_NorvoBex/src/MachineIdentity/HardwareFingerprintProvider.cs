@@ -306,10 +306,9 @@ namespace MachineIdentity
         /// <returns></returns>
         public override string GetCurrentMachineKey()
         {
-            // Both keys are opened for writing. On an account without write access to these keys,
-            // the registry API throws here, and this method does not catch it.
-            var regkey = Registry.ClassesRoot.OpenSubKey(@"CLSID\{33311ABA-44A4-40B0-9FC3-D29A558ADD51}", true);
-            var regkey2 = regkey != null ? regkey.OpenSubKey("InprocServer32", true) : null;
+            // Both keys are opened read-only, since only a value is read from them.
+            var regkey = Registry.ClassesRoot.OpenSubKey(@"CLSID\{33311ABA-44A4-40B0-9FC3-D29A558ADD51}", false);
+            var regkey2 = regkey != null ? regkey.OpenSubKey("InprocServer32", false) : null;
             object SystemIdentity = null;
             if (regkey2 != null)
                 SystemIdentity = regkey2.GetValue("");
