@@ -558,9 +558,8 @@ namespace NorvoBex.ALDEVIO
 
                     var tmp = JsEnDecrypt.GetType().InvokeMember("B64SessionKey", System.Reflection.BindingFlags.GetProperty, null, JsEnDecrypt, new object[] { }).ToString();
 
-                    // The file certificate is cleared only after a successful encryption. This
-                    // keeps a later encryption with the USB key from reusing it. On failure the
-                    // certificate stays set on the control.
+                    // The file certificate is cleared after the encryption, whether it succeeds
+                    // or not. This keeps a later encryption with the USB key from reusing it.
                     theType.InvokeMember("Base64Certificate", System.Reflection.BindingFlags.SetProperty, null, JsEnDecrypt, new object[] { "" });
 
                     return tmp.ToString();
@@ -570,6 +569,8 @@ namespace NorvoBex.ALDEVIO
                 else
 
                 {
+
+                    theType.InvokeMember("Base64Certificate", System.Reflection.BindingFlags.SetProperty, null, JsEnDecrypt, new object[] { "" });
 
                     return "";
 
