@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Specialized;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Security.Cryptography.Pkcs;
 using System.Security.Cryptography.X509Certificates;
@@ -93,6 +94,9 @@ namespace Security.Tests.EpCa
             Assert.DoesNotContain("IsInstall", html);
             Assert.DoesNotContain("ReadWhitKey", html);
             Assert.DoesNotContain("ReadBlueKey", html);
+            // BJCA's script closes every block it opens, so it parses
+            string bjca = site.Get("Default.aspx?CAType=" + (int)CACategory.BJCA);
+            Assert.Equal(bjca.Count(c => c == '{'), bjca.Count(c => c == '}'));
             // the seal server's settings of web.config, in the scripts of the CA types that read them
             Assert.Contains("var ip='127.0.0.1';var port='18084';", site.Get("Default.aspx?CAType=" + (int)CACategory.ZALROVEL));
             Assert.Contains("Ep_InitCloudStamp('http://127.0.0.1:18084/','example','example','example',signsn)", site.Get("Default.aspx?CAType=" + (int)CACategory.ZJSNCA));
