@@ -335,7 +335,7 @@ namespace NorvoBex.ELRELIA
             sb.AppendLine("<object classid='clsid:20F0BFAA-97F3-4795-A493-6F2588D92B21' height='0' width='0' id='tgsign'  ></object>");
             // The codebase is rooted at the application path and carries a version, so the browser
             // installs or updates the seal control from this cab. Needs a live HttpContext.
-            sb.AppendLine("<object classid='clsid:773426DD-10F4-4404-A9BF-454AE383A85C' height='0' width='0' id='ocxTGSeal' codebase='" + HttpContext.Current.Request.ApplicationPath + "/ActiveX/ocxTGSeal.cab#version=1,0,0,5' ></object>");
+            sb.AppendLine("<object classid='clsid:773426DD-10F4-4404-A9BF-454AE383A85C' height='0' width='0' id='ocxTGSeal' codebase='" + HttpContext.Current.Request.ApplicationPath.TrimEnd('/') + "/ActiveX/ocxTGSeal.cab#version=1,0,0,5' ></object>");
             return sb;
         }
 
