@@ -88,6 +88,9 @@ namespace Security.Tests.EpCa
             Assert.Contains("GDCA_Pkcs7Sign", html);
             Assert.Contains("$$('Ca_DS').value=rtn", html);
             Assert.Contains("id='iWebOA'", html);
+            // the site is at the web root: the control's and the PIN page's paths start with one slash
+            Assert.Contains("codebase='/ActiveX/iweboa.cab'", html);
+            Assert.Contains("window.showModalDialog('/pages/pwd.htm?id=", html);
             Assert.Contains(new CAInstance(Fsca).EpClientObj(), html);
             foreach (string field in Fields)
                 Assert.Contains("<input type=\"hidden\" id=\"Ca_" + field + "\" name=\"Ca$" + field + "\" />", html);

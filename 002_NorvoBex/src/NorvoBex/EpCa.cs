@@ -284,7 +284,7 @@ namespace NorvoBex
 
         protected override void RenderContents(HtmlTextWriter output)
         {
-            string waidUrl = HttpContext.Current.Request.ApplicationPath+ "/ActiveX/iweboa.cab";
+            string waidUrl = HttpContext.Current.Request.ApplicationPath?.TrimEnd('/') + "/ActiveX/iweboa.cab";
             StringBuilder HtmlObj = new StringBuilder("<object classid='clsid:219D9F1F-DE00-4C5C-82E9-E8CBAA79CB6D' width='0' height='0' id='iWebOA' codebase='" + waidUrl + "'></object>");
 
             HtmlObj.Append(instance.EpClientObj());
