@@ -341,7 +341,7 @@ namespace NorvoBex.FSCA
             // The current millisecond (0–999) varies the query string so that the PIN page is less
             // likely to be served from cache. Title and Info are passed to the page as raw query
             // values.
-            string url = HttpContext.Current.Request.ApplicationPath + "/pages/pwd.htm?id=" + DateTime.Now.Millisecond + "&Title=输入口令&Info=请输入设备的用户口令:";
+            string url = HttpContext.Current.Request.ApplicationPath.TrimEnd('/') + "/pages/pwd.htm?id=" + DateTime.Now.Millisecond + "&Title=输入口令&Info=请输入设备的用户口令:";
             // Both branches define the same script methods. The non-custom branch also writes each
             // result into a page element whose id starts with the literal [PID] text, so those
             // elements must exist in that layout.
