@@ -323,7 +323,7 @@ namespace NorvoBex.GDCA
 
             // The millisecond value changes the URL on each call so the browser does not serve the
             // PIN page from its cache.
-            string url = HttpContext.Current.Request.ApplicationPath +
+            string url = HttpContext.Current.Request.ApplicationPath.TrimEnd('/') +
                 "/pages/pwd.htm?id=" + DateTime.Now.Millisecond +
                 "&Title=输入口令&Info=请输入设备的用户口令:";
 
