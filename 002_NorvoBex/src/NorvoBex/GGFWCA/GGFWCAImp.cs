@@ -441,7 +441,7 @@ namespace NorvoBex.GGFWCA
                 url = ConfigurationManager.AppSettings["CAVerifyURL"] as string;
             else
                 throw new Exception("配置文件未做配置!");
-            HttpWebRequest request = WebRequest.Create(url + strData) as HttpWebRequest;
+            HttpWebRequest request = WebRequest.Create(url + HttpUtility.UrlEncode(strData)) as HttpWebRequest;
             using (HttpWebResponse response = request.GetResponse() as HttpWebResponse)
             {
                 StreamReader reader = new StreamReader(response.GetResponseStream());
