@@ -26,14 +26,15 @@ namespace NorvoBex.GXCA
         private object[] filterCerts(string dateFlag)
         {
             ArrayList r_Certs = new ArrayList();
-            RecvCerts = iTrusPTA.GetType().InvokeMember("MyCertificates", System.Reflection.BindingFlags.GetProperty, null, iTrusPTA, new object[] { }); ;
-            Int32 count = Convert.ToInt32(RecvCerts.GetType().InvokeMember("Count", System.Reflection.BindingFlags.GetProperty, null, RecvCerts, new object[] { }));
+            object myCerts = iTrusPTA.GetType().InvokeMember("MyCertificates", System.Reflection.BindingFlags.GetProperty, null, iTrusPTA, new object[] { }); ;
+            RecvCerts = Activator.CreateInstance(System.Type.GetTypeFromCLSID(new Guid("66F50F46-70A0-4A05-BD5E-FBCC0F9641EC")));
+            Int32 count = Convert.ToInt32(myCerts.GetType().InvokeMember("Count", System.Reflection.BindingFlags.GetProperty, null, myCerts, new object[] { }));
             DateTime nowTime = DateTime.Now;
             if (count > 0)
             {
                 for (int i = 1; i <= count; i++)
                 {
-                    object cert = RecvCerts.GetType().InvokeMember("Item", System.Reflection.BindingFlags.InvokeMethod, null, RecvCerts, new object[] { i });
+                    object cert = myCerts.GetType().InvokeMember("Item", System.Reflection.BindingFlags.InvokeMethod, null, myCerts, new object[] { i });
                     object issuer = cert.GetType().InvokeMember("Issuer", System.Reflection.BindingFlags.GetProperty, null, cert, null);
                     string t_issuer = "";
                     t_issuer = issuer.ToString().ToLower();
@@ -244,6 +245,7 @@ namespace NorvoBex.GXCA
                 object cert = Activator.CreateInstance(Type0);
                 cert.GetType().InvokeMember("CreateFromStream", System.Reflection.BindingFlags.InvokeMethod, null, cert, new object[] { sZS });
 
+                RecvCerts2 = Activator.CreateInstance(System.Type.GetTypeFromCLSID(new Guid("66F50F46-70A0-4A05-BD5E-FBCC0F9641EC")));
                 RecvCerts2.GetType().InvokeMember("Add", System.Reflection.BindingFlags.InvokeMethod, null, RecvCerts2, new object[] { cert });
                 object ret = RecvCerts2.GetType().InvokeMember("EncryptMessage", System.Reflection.BindingFlags.InvokeMethod, null, RecvCerts2, new object[] { strData, 0x04 });
                 
