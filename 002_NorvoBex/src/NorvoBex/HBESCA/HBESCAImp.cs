@@ -82,7 +82,7 @@ namespace NorvoBex.HBESCA
                     throw new Exception("CA模块函数丢失，请检查。");
                 }
                 object retvalue = mtif.Invoke(caobj, args);
-                if (retvalue != null)
+                if (retvalue is bool ? (bool)retvalue : Convert.ToInt32(retvalue) == 0)
                 {                  
                     return "0";
                 }
@@ -148,7 +148,7 @@ namespace NorvoBex.HBESCA
 		js.AppendLine("EpCaObj.prototype.SignFile = function (FilePath) {try{var hashValue = $$('iWebOA').HashFile(FilePath);InitSCert();return $$('Ocx').attachsignstr('', hashValue); }catch(ex){ThrowEx('文件签名出现异常，请检查锁是否插好!');}}");
 
 		//对指定的文件进行验证
-		js.AppendLine("EpCaObj.prototype.VerifyFile = function (FilePath, SingCerInfo, SinInfo) {try{ return $$('Ocx').VerifyAttachedSign(SinInfo);}catch(ex){ThrowEx('文件验签出现异常!');}}");
+		js.AppendLine("EpCaObj.prototype.VerifyFile = function (FilePath, SingCerInfo, SinInfo) {try{ return $$('Ocx').VerifyAttachedSign(SinInfo)=='0';}catch(ex){ThrowEx('文件验签出现异常!');}}");
 
                 //使用公钥对数据加密
                 js.AppendLine("EpCaObj.prototype.Encrypt = function (OrgData) {try{ InitECert(); return $$('Ocx').EncryptEnvelopStr('',OrgData); } catch(ex) { ThrowEx('加密出现异常，请检查锁是否插好!'); }}");
@@ -200,7 +200,7 @@ namespace NorvoBex.HBESCA
 		js.AppendLine("EpCaObj.prototype.SignFile = function (FilePath) {try{var hashValue = $$('iWebOA').HashFile(FilePath);InitSCert();return $$('Ocx').attachsignstr('', hashValue); }catch(ex){ThrowEx('文件签名出现异常，请检查锁是否插好!');}}");
 
 		//对指定的文件进行验证
-		js.AppendLine("EpCaObj.prototype.VerifyFile = function (FilePath, SingCerInfo, SinInfo) {try{ return $$('Ocx').VerifyAttachedSign(SinInfo);}catch(ex){ThrowEx('文件验签出现异常!');}}");
+		js.AppendLine("EpCaObj.prototype.VerifyFile = function (FilePath, SingCerInfo, SinInfo) {try{ return $$('Ocx').VerifyAttachedSign(SinInfo)=='0';}catch(ex){ThrowEx('文件验签出现异常!');}}");
 
                 //使用公钥对数据加密
                 js.AppendLine("EpCaObj.prototype.Encrypt = function (OrgData) {try{ InitECert(); return $$('Ocx').EncryptEnvelopStr('',OrgData); } catch(ex) { ThrowEx('加密出现异常，请检查锁是否插好!'); }}");
