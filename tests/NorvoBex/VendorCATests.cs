@@ -2,7 +2,9 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Security.Cryptography.Pkcs;
 using System.Security.Cryptography.X509Certificates;
+using System.Text;
 using System.Threading;
 using NorvoBex;
 using Xunit;
@@ -49,6 +51,21 @@ namespace Security.Tests.Vendor
                 string sk = ca.GetEncryptSK("MTIzNDU2Nzg5MA==", "");
                 Assert.Equal("MTIzNDU2Nzg5MA==", ca.GetDecryptSK(sk));
             });
+        }
+
+        // HBNCA verifies on the server through SvsManager: a signature over Chinese text holds
+        // for that text and no other.
+        [Fact]
+        public void HbncaVerifyOnServer_ChineseText()
+        {
+            string dir = Path.Combine(StandInServer.RepoRoot, "stubs", "testkey");
+            X509Certificate2 key = new X509Certificate2(Path.Combine(dir, "testkey.pfx"), File.ReadAllText(Path.Combine(dir, "password.txt")).Trim());
+            SignedCms cms = new SignedCms(new ContentInfo(Encoding.UTF8.GetBytes("合同 原文")), true);
+            cms.ComputeSignature(new CmsSigner(key));
+            string cert = Convert.ToBase64String(key.RawData), signature = Convert.ToBase64String(cms.Encode());
+            CAInstance ca = new CAInstance((int)CACategory.HBNCA);
+            Assert.Equal("0", ca.EpDataVerify("合同 原文", cert, signature));
+            Assert.Equal("1", ca.EpDataVerify("合同 其他", cert, signature));
         }
 
         // FSCA verifies on the gateway named by appSettings CAVerifyURL and has no catch: with

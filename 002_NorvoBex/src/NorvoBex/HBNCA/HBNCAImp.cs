@@ -122,7 +122,7 @@ namespace NorvoBex.HBNCA
             try
             {
                 //选择验证证书
-                object certFile = g_clsHEBCA.GetType().InvokeMember("SelectSignCert", BindingFlags.Public | BindingFlags.Instance | BindingFlags.InvokeMethod, null, g_clsHEBCA, new object[0]);
+                object certFile = g_clsHEBCA.GetType().InvokeMember("CreateCertFromB64", BindingFlags.Public | BindingFlags.Instance | BindingFlags.InvokeMethod, null, g_clsHEBCA, new object[1] { strCer });
                 certFile.GetType().InvokeMember("VerifySignatureText", System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.InvokeMethod, null, certFile, new object[3] { strOrgData, StrDs, 1 });
                 return "1";
             }
@@ -136,7 +136,7 @@ namespace NorvoBex.HBNCA
         {
             try
             {
-                int iverify = SvsManager.VerifyCertSign(Encoding.ASCII.GetBytes(OrgDate), Cer, Ds);
+                int iverify = SvsManager.VerifyCertSign(Encoding.UTF8.GetBytes(OrgDate), Cer, Ds);
                 if (iverify == 0) return "0";
                 else return "1";
             }
@@ -203,7 +203,7 @@ namespace NorvoBex.HBNCA
                 sJsSb.AppendLine("EpCaObj.prototype.DeviceNum = function () {try{ return $$('certMgrObj').GetSignCert(0).GetSubjectItem(7);}catch(ex){ThrowEx('读取设备唯一标识符信息出现异常，请检查锁是否插好!');}}");
                 sJsSb.AppendLine("EpCaObj.prototype.CertSubjectKeyID = function () {try{ return '';}catch(ex){ThrowEx('读取使用者密钥标识符信息出现异常，请检查锁是否插好!');}}");
                 sJsSb.AppendLine("EpCaObj.prototype.CertYouXiaoQi = function () {try{ var d2 = new Date($$('certMgrObj').GetEncryptCert(0).NotAfter); return d2.format('yyyy-MM-dd');}catch(ex){ThrowEx('读取有效期信息出现异常，请检查锁是否插好!');}}");
-                sJsSb.AppendLine("EpCaObj.prototype.QianZhangInfo = function (xh) {try{ var picObj = eval('(' + $$('HBObj').GetAllSealPicB64() + ')'); var strPic='|||'; for(var i=0;i<picObj.sealPicInfo.length;i++) { if(picObj.sealPicInfo.length==1) strPic += eval(i+1)+'-'+picObj.sealPicInfo[i].sealName+'@@@'+picObj.sealPicInfo[i].sealPic; else strPic += eval(i+1)+'-'+picObj.sealPicInfo[i].sealName+'@@@'+picObj.sealPicInfo[i].sealPic+ strPic; } return strPic.substr(3);}catch(ex){ThrowEx('读取指定签章信息出现异常，请检查锁是否插好!');}}");
+                sJsSb.AppendLine("EpCaObj.prototype.QianZhangInfo = function (xh) {try{ var picObj = eval('(' + $$('HBObj').GetAllSealPicB64() + ')'); var strPic='|||'; for(var i=0;i<picObj.sealPicInfo.length;i++) { if(picObj.sealPicInfo.length==1) strPic += eval(i+1)+'-'+picObj.sealPicInfo[i].sealName+'@@@'+picObj.sealPicInfo[i].sealPic; else strPic += (i>0?'|||':'')+eval(i+1)+'-'+picObj.sealPicInfo[i].sealName+'@@@'+picObj.sealPicInfo[i].sealPic; } return strPic.substr(3);}catch(ex){ThrowEx('读取指定签章信息出现异常，请检查锁是否插好!');}}");
                 sJsSb.AppendLine("EpCaObj.prototype.SignData = function (OrgData) {try{ $$('certMgrObj').Licence = 'HEBCA_LICENCE_PLACEHOLDER';var cert = $$('certMgrObj').SelectSignCert(); return cert.SignText(OrgData,1);}catch(ex){ if(ex.message=='用户取消操作') return ''; else ThrowEx('数据签名出现异常，请检查锁是否插好!');}}");
                 sJsSb.AppendLine("EpCaObj.prototype.VerifyData = function (OrgData, SingCerInfo, SinInfo) {try{ $$('certMgrObj').Licence = 'HEBCA_LICENCE_PLACEHOLDER';var c = $$('certMgrObj').CreateCertFromB64(SingCerInfo); var r = c.VerifySignatureText(OrgData,SinInfo,1);return true;}catch(ex){ThrowEx('数据验签出现异常!');}}");
                 sJsSb.AppendLine("EpCaObj.prototype.SignFile = function (FilePath) {try{var hashValue = $$('iWebOA').HashFile(FilePath); var cert = $$('certMgrObj').SelectSignCert(); return cert.SignText(hashValue,1);}catch(ex){ThrowEx('文件签名出现异常，请检查锁是否插好!');}}");
@@ -224,7 +224,7 @@ namespace NorvoBex.HBNCA
                 sJsSb.AppendLine("EpCaObj.prototype.DeviceNum = function () {try{ var rtn = $$('certMgrObj').GetSignCert(0).GetSubjectItem(7);$$('[PID]DeviceNum').value=rtn; return rtn;}catch(ex){ThrowEx('读取设备唯一标识符信息出现异常，请检查锁是否插好!');}}");
                 sJsSb.AppendLine("EpCaObj.prototype.CertSubjectKeyID = function () {try{ var rtn = ''; $$('[PID]CK').value=rtn; return rtn;}catch(ex){ThrowEx('读取使用者密钥标识符信息出现异常，请检查锁是否插好!');}}");
                 sJsSb.AppendLine("EpCaObj.prototype.CertYouXiaoQi = function () {try{ var d2 = new Date($$('certMgrObj').GetEncryptCert(0).NotAfter); var rtn = d2.format('yyyy-MM-dd');$$('[PID]YXQ').value=rtn; return rtn;}catch(ex){ThrowEx('读取有效期信息出现异常，请检查锁是否插好!');}}");
-                sJsSb.AppendLine("EpCaObj.prototype.QianZhangInfo = function (xh) {try{ var picObj = eval('(' + $$('HBObj').GetAllSealPicB64() + ')'); var strPic='|||'; for(var i=0;i<picObj.sealPicInfo.length;i++) { if(picObj.sealPicInfo.length==1) strPic += eval(i+1)+'-'+picObj.sealPicInfo[i].sealName+'@@@'+picObj.sealPicInfo[i].sealPic; else strPic += eval(i+1)+'-'+picObj.sealPicInfo[i].sealName+'@@@'+picObj.sealPicInfo[i].sealPic+ strPic; } var rtn = strPic.substr(3);$$('[PID]QZ').value=rtn; return rtn;}catch(ex){ThrowEx('读取指定签章信息出现异常，请检查锁是否插好!');}}");
+                sJsSb.AppendLine("EpCaObj.prototype.QianZhangInfo = function (xh) {try{ var picObj = eval('(' + $$('HBObj').GetAllSealPicB64() + ')'); var strPic='|||'; for(var i=0;i<picObj.sealPicInfo.length;i++) { if(picObj.sealPicInfo.length==1) strPic += eval(i+1)+'-'+picObj.sealPicInfo[i].sealName+'@@@'+picObj.sealPicInfo[i].sealPic; else strPic += (i>0?'|||':'')+eval(i+1)+'-'+picObj.sealPicInfo[i].sealName+'@@@'+picObj.sealPicInfo[i].sealPic; } var rtn = strPic.substr(3);$$('[PID]QZ').value=rtn; return rtn;}catch(ex){ThrowEx('读取指定签章信息出现异常，请检查锁是否插好!');}}");
                 sJsSb.AppendLine("EpCaObj.prototype.SignData = function (OrgData) {try{ $$('[PID]OrgData').value=OrgData; $$('certMgrObj').Licence = 'HEBCA_LICENCE_PLACEHOLDER';var cert = $$('certMgrObj').SelectSignCert(); var rtn = cert.SignText(OrgData,1);$$('[PID]DS').value=rtn; return rtn;}catch(ex){ if(ex.message=='用户取消操作') {var rtn2 = '';$$('[PID]DS').value=rtn2; return rtn2;} else ThrowEx('数据签名出现异常，请检查锁是否插好!');}}");
                 sJsSb.AppendLine("EpCaObj.prototype.VerifyData = function (OrgData, SingCerInfo, SinInfo) {try{ $$('certMgrObj').Licence = 'HEBCA_LICENCE_PLACEHOLDER';var c = $$('certMgrObj').CreateCertFromB64(SingCerInfo); var r = c.VerifySignatureText(OrgData,SinInfo,1);return true;}catch(ex){ThrowEx('数据验签出现异常!');}}");
                 sJsSb.AppendLine("EpCaObj.prototype.SignFile = function (FilePath) {try{var hashValue = $$('iWebOA').HashFile(FilePath); var cert = $$('certMgrObj').SelectSignCert(); return cert.SignText(hashValue,1);}catch(ex){ThrowEx('文件签名出现异常，请检查锁是否插好!');}}");
