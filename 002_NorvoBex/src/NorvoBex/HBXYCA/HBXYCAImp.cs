@@ -55,7 +55,7 @@ namespace NorvoBex.HBXYCA
             userData = "";
             ClientSDK.GetType().InvokeMember("SOF_SetCertAppPolicy", BindingFlags.InvokeMethod, null, ClientSDK, new object[] { mark });
             userData = ClientSDK.GetType().InvokeMember("SOF_GetUserList", BindingFlags.InvokeMethod, null, ClientSDK, null).ToString();
-            usercert = userData.Split(new string[]{ "||" }, StringSplitOptions.None);
+            usercert = userData.Split(new string[] { "&&&" }, StringSplitOptions.None)[0].Split(new string[]{ "||" }, StringSplitOptions.None);
         }
         public void InitSCert()
         {
@@ -122,6 +122,7 @@ namespace NorvoBex.HBXYCA
         /// <returns></returns>
         public override string GetCertValidDate()
         {
+            InitSCert();
             return ClientSDK.GetType().InvokeMember("SOF_GetCertInfo", BindingFlags.InvokeMethod, null, ClientSDK, new object[] { usercert[0],16 }).ToString();
         }
         /// <summary>
@@ -131,6 +132,7 @@ namespace NorvoBex.HBXYCA
         /// <returns></returns>
         public override string GetCertDN(string WhichDN)
         {
+            InitSCert();
             return ClientSDK.GetType().InvokeMember("SOF_GetCertInfo", BindingFlags.InvokeMethod, null, ClientSDK, new object[] { usercert[0], 5 }).ToString();
         }
 
