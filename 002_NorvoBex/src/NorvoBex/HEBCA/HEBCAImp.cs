@@ -188,9 +188,10 @@ namespace NorvoBex.HEBCA
                 base.ShowLog("\tHEBCA使用软证书加密");
                 string certp7 = "";
                 StreamReader sr = new StreamReader(strCertPath, Encoding.Default);
-                while (sr.ReadLine() != null)
+                string line;
+                while ((line = sr.ReadLine()) != null)
                 {
-                    certp7 += sr.ReadLine();
+                    certp7 += line;
                 }
                 object eb7 = g_clsHEBCA.GetType().InvokeMember("CreatePkcs7",
                                                        BindingFlags.InvokeMethod,
