@@ -141,6 +141,8 @@ namespace NorvoBex.HRSZCA
         //取证书内容"证书"
         public override string GetCertConext()
         {
+            if (certobj != null)
+                return certobj.GetType().InvokeMember("GetEncodedCert", System.Reflection.BindingFlags.InvokeMethod, null, certobj, new object[] { 2 }).ToString();
             object Filter;
             object MyCerts;
             Filter = hrszocx.GetType().InvokeMember("Filter", System.Reflection.BindingFlags.GetProperty, null, hrszocx, null);
@@ -434,7 +436,7 @@ namespace NorvoBex.HRSZCA
         public override StringBuilder EpClientJS4JS()
         {
             StringBuilder sb = new StringBuilder();
-            string app = System.Web.HttpContext.Current.Request.ApplicationPath + "/";
+            string app = System.Web.HttpContext.Current.Request.ApplicationPath.TrimEnd('/') + "/";
             sb.AppendLine("<script type=\"text/javascript\" src=\"" + app + "JavaScript/pta.js\"></script>");
             sb.AppendLine("<script type=\"text/javascript\" src=\"" + app + "JavaScript/jquery.min.js\"></script>");
             sb.AppendLine("<script type=\"text/javascript\" src=\"" + app + "JavaScript/itrusca.func.js\"></script>");
