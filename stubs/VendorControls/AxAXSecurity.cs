@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Security.Cryptography.Pkcs;
 using System.Security.Cryptography.X509Certificates;
 using System.Windows.Forms;
 using VendorControls;
@@ -67,12 +68,14 @@ namespace AxAXSECURITYLib.JL
         }
 
         /// <summary>
-        /// Checks a signature; org is the data of a detached one. The self-signed test certificate
-        /// has no chain, so checkCert adds nothing.
+        /// Checks a signature; org is the data of a detached one, and, when given, the data that
+        /// an attached one must hold. The self-signed test certificate has no chain, so checkCert
+        /// adds nothing.
         /// </summary>
         public bool VerifyString(string signed, bool detached, bool checkCert, string org)
         {
-            return TestKey.Verify(signed, detached ? org : null);
+            SignedCms cms = TestKey.CheckSigned(signed, detached ? org : null);
+            return cms != null && (detached || org == "" || TestKey.Content(cms) == org);
         }
 
         public void RemoveAllCertEncodes()

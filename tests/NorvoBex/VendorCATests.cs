@@ -17,6 +17,7 @@ namespace Security.Tests.Vendor
         [Theory]
         [InlineData(CACategory.SDLYCA)]
         [InlineData(CACategory.SZCA)]
+        [InlineData(CACategory.JLCA)]
         public void KeyJobs_SignVerifyEnvelopeOpen(CACategory type)
         {
             Sta.Run(() =>

@@ -166,7 +166,7 @@ namespace NorvoBex.JLCA
 		{
 			try
 			{
-				bool verify = AXSecurity.VerifyString(StrDs, false, false, "");
+				bool verify = AXSecurity.VerifyString(StrDs, false, true, strOrgData);
 				if (verify)
 				{
 					return "1";
@@ -189,7 +189,7 @@ namespace NorvoBex.JLCA
 			{
 				AXSecurityLib.SignedMessage signVerify = new AXSecurityLib.SignedMessage();
 				signVerify.Detached = false;
-				signVerify.CheckedCertificates = false;
+				signVerify.CheckedCertificates = true;
 				bool Result = signVerify.VerifyString(Ds,"");
 				if (Result)
 				{
