@@ -115,7 +115,7 @@ namespace NorvoBex.JLYCCA
         /// <returns></returns>
         public override string DataVerify(string strOrgData, string strCer, string StrDs, short nDigest, string strAddress, short intPort, short intSerVerify)
         {
-            return "1";
+            return "0";
         }
         /// <summary>
         /// 服务器端验证数字签名
