@@ -118,11 +118,11 @@ namespace NorvoBex.JSCA{
 				fname = codedn.ToString();
 				if (!string.IsNullOrEmpty(WhichDN)){
 					int i ;
-					// The i > 0 test ignores a match at the very start. The value runs to the next
+					// A match at the very start is accepted too. The value runs to the next
 					// comma, and if that comma is at index 0 or 1 the whole remainder is kept. For
 					// example, "CN=" in "C=CN, CN=Bob, O=X" gives "Bob".
 					i = fname.IndexOf(WhichDN);
-					if (i > 0){
+					if (i >= 0){
 					 fname = fname.Substring(i + WhichDN.Length);
 						i = fname.IndexOf(",");
 						if (i > 1){
