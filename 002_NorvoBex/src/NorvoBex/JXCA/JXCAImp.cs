@@ -378,8 +378,8 @@ namespace NorvoBex.JXCA
  + "try{ var eng = $$('JITDSignOcx');"
  + "if(!eng.SetCert('SC', '', '', '', 'C=CN, S=JiangXi, L=NanChang, O=JiangXi Information Center, OU=JiangXi Certificate Authority, CN=JXCA', '')){"
  + "var sub=eng.getCertInfo('SC',0,'');var temp;"
- + "if(sub.indexOf('O=')){temp=sub.substring(sub.indexOf('O=')+2);return temp.substring(0,temp.indexOf(','))}"
- + "else{temp=sub.substring(sub.lastindexOf('OU=')+3);return temp.substring(0,temp.indexOf(','))}}"
+ + "if(sub.indexOf('O=')>=0){temp=sub.substring(sub.indexOf('O=')+2);return temp.substring(0,temp.indexOf(','))}"
+ + "else{temp=sub.substring(sub.lastIndexOf('OU=')+3);return temp.substring(0,temp.indexOf(','))}}"
  + "}catch(ex){ThrowEx('读取使用者信息出现异常，请检查锁是否插好!');}}");
                  sb.AppendLine("EpCaObj.prototype.SignCert = function () {"
     + "try{var eng = $$('JITDSignOcx');"
@@ -473,8 +473,8 @@ namespace NorvoBex.JXCA
  + "try{ var eng = $$('JITDSignOcx');"
  + "if(!eng.SetCert('SC', '', '', '', 'C=CN, S=JiangXi, L=NanChang, O=JiangXi Information Center, OU=JiangXi Certificate Authority, CN=JXCA', '')){"
  + "var sub=eng.getCertInfo('SC',0,'');var temp;var rtn;"
- + "if(sub.indexOf('O=')){temp=sub.substring(sub.indexOf('O=')+2); rtn = temp.substring(0,temp.indexOf(','))}"
- + "else{temp=sub.substring(sub.lastindexOf('OU=')+3);rtn =  temp.substring(0,temp.indexOf(','))} $$('[PID]CN').value = rtn;return rtn;}"
+ + "if(sub.indexOf('O=')>=0){temp=sub.substring(sub.indexOf('O=')+2); rtn = temp.substring(0,temp.indexOf(','))}"
+ + "else{temp=sub.substring(sub.lastIndexOf('OU=')+3);rtn =  temp.substring(0,temp.indexOf(','))} $$('[PID]CN').value = rtn;return rtn;}"
  + "}catch(ex){ThrowEx('读取使用者信息出现异常，请检查锁是否插好!');}}");
                  sb.AppendLine("EpCaObj.prototype.SignCert = function () {"
     + "try{var eng = $$('JITDSignOcx');"
