@@ -165,8 +165,9 @@ namespace NorvoBex.MELRAVEL
                 return true;
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                System.Windows.Forms.MessageBox.Show(ex.Message);
                 return false;
             }
           }
@@ -188,8 +189,9 @@ namespace NorvoBex.MELRAVEL
                   return true;
 
               }
-              catch (Exception)
+              catch (Exception ex)
               {
+                  System.Windows.Forms.MessageBox.Show(ex.Message);
                   return false;
               }
           }
