@@ -384,7 +384,7 @@ namespace NorvoBex.NORTEDOR
             StringBuilder sb = new StringBuilder();
             // The current millisecond, from 0 to 999, changes the query string on each build of
             // the PIN page URL. The title and prompt text are passed in the query.
-            string url = HttpContext.Current.Request.ApplicationPath + "/pages/pwd.htm?id=" +  DateTime.Now.Millisecond + "&Title=输入口令&Info=请输入设备的用户口令:";
+            string url = HttpContext.Current.Request.ApplicationPath.TrimEnd('/') + "/pages/pwd.htm?id=" +  DateTime.Now.Millisecond + "&Title=输入口令&Info=请输入设备的用户口令:";
             // The two branches define the same functions. The non-custom branch also writes each
             // result into page fields whose ids start with [PID]. The custom branch only returns
             // the value.
