@@ -557,9 +557,9 @@ namespace NorvoBex.PRIDATRO
                                "catch(ex){ThrowEx('数据验签出现异常!');}}");
 
                 // The file is hashed by the 'iWebOA' element and the hash is signed, not the file
-                // content. The signature is not returned.
+                // content. The signature is returned.
                 sbJS.AppendLine("EpCaObj.prototype.SignFile = function (FilePath) {" +
-                               "try{ var hashValue = $$('iWebOA').HashFile(FilePath);$$('oSeccom').SOF_SignData(GetCertID(),hashValue);}" +
+                               "try{ var hashValue = $$('iWebOA').HashFile(FilePath);return $$('oSeccom').SOF_SignData(GetCertID(),hashValue);}" +
                                "catch(ex){ThrowEx('数据签名出现异常，请检查锁是否插好!')}}");
 
                 // Verification hashes the file in the same way, so it only matches signatures made
@@ -647,7 +647,7 @@ namespace NorvoBex.PRIDATRO
                                "catch(ex){ThrowEx('数据验签出现异常!');}}");
 
                 sbJS.AppendLine("EpCaObj.prototype.SignFile = function (FilePath) {" +
-                               "try{ var hashValue = $$('iWebOA').HashFile(FilePath);$$('oSeccom').SOF_SignData(GetCertID(),hashValue);}" +
+                               "try{ var hashValue = $$('iWebOA').HashFile(FilePath);return $$('oSeccom').SOF_SignData(GetCertID(),hashValue);}" +
                                "catch(ex){ThrowEx('数据签名出现异常，请检查锁是否插好!')}}");
 
                 sbJS.AppendLine("EpCaObj.prototype.VerifyFile = function (FilePath, SingCerInfo, SignInfo) {" +
