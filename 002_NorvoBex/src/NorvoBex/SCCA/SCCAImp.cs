@@ -235,10 +235,11 @@ namespace NorvoBex.SCCA
                 }
                 else if (AllCerts.Length > 1)
                 {
+                    AllCerts = new object[0];
                     throw new Exception("系统检测到您有多把锁，请只插入一把！");
                 }
                 else
-                    return true;
+                    return false;
             }
             catch (Exception eSTK)
             {
@@ -266,10 +267,11 @@ namespace NorvoBex.SCCA
                 }
                 else if (AllCerts.Length > 1)
                 {
+                    AllCerts = new object[0];
                     throw new Exception("系统检测到您有多把锁，请只插入一把！");
                 }
                 else
-                    return true;
+                    return false;
             }
             catch (Exception eSTK)
             {
@@ -321,7 +323,8 @@ namespace NorvoBex.SCCA
         /// <returns></returns>
         public override string GetCertValidDate()
         {
-            InitSCert();
+            if (!InitSCert())
+                return "";
 
             // 读取证书有效期
             Object dateStr = AllCerts[0].GetType().InvokeMember("ValidTo", BindingFlags.GetProperty, null, AllCerts[0], null);
@@ -346,7 +349,8 @@ namespace NorvoBex.SCCA
         /// <returns></returns>
         public override string GetCertConext()
         {
-            InitSCert();
+            if (!InitSCert())
+                return "";
             // 读取签名证书
             Object certEncoded = AllCerts[0].GetType().InvokeMember("GetEncodedCert", BindingFlags.InvokeMethod, null, AllCerts[0], new object[] { 2 });
 
@@ -419,7 +423,8 @@ namespace NorvoBex.SCCA
         /// <returns></returns> 
         public override string GetCertEncrypt()
         {
-            this.InitECert();
+            if (!this.InitECert())
+                return "";
             // 读取加密证书
             Object certEncoded = AllCerts[0].GetType().InvokeMember("GetEncodedCert", BindingFlags.InvokeMethod, null, AllCerts[0], new object[] { 2 });
 
