@@ -208,6 +208,7 @@ namespace NorvoBex.SCGACA
                 }
                 else if (AllCerts.Length > 1)
                 {
+                    AllCerts = new object[0];
                     throw new Exception("系统检测到您有多把锁，请只插入一把！");
                 }
                 else
@@ -235,6 +236,7 @@ namespace NorvoBex.SCGACA
                 }
                 else if (AllCerts.Length > 1)
                 {
+                    AllCerts = new object[0];
                     throw new Exception("系统检测到您有多把锁，请只插入一把！");
                 }
                 else
@@ -279,6 +281,8 @@ namespace NorvoBex.SCGACA
         public override string GetCertValidDate()
         {
             InitSCert();
+            if (AllCerts == null || AllCerts.Length == 0)
+                return "";
             Object dtCertValidDate = AllCerts[0].GetType().InvokeMember("ValidTo", System.Reflection.BindingFlags.GetProperty, null, AllCerts[0], null);
             DateTime d = Convert.ToDateTime(dtCertValidDate);
             return d.ToString();
