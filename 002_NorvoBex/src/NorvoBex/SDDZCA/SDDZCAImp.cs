@@ -143,7 +143,7 @@ namespace NorvoBex.SDDZCA
 
                 // An empty result only triggers an alert; the empty string is still returned, so
                 // callers must check for it themselves.
-                sb.AppendLine("EpCaObj.prototype.Decrypt = function(JiaMiData){try{ var encertview=$$('CASecurityClient').SOF_ExportExChangeUserCert(clientID);var res=$$('CASecurityClient').SOF_DecodeP7EnvelopedData(encertview,JiaMiData);if(res==''){alert('解密失败！');} return res;}catch(ex){ThrowEx('解密过程出现异常，可能的原因：'+ex.description)}}");
+                sb.AppendLine("EpCaObj.prototype.Decrypt = function(JiaMiData){try{ var encertview=$$('CASecurityClient').SOF_ExportExChangeUserCert(clientID);var res=$$('CASecurityClient').SOF_DecodeP7EnvelopedData(clientID,JiaMiData);if(res==''){alert('解密失败！');} return res;}catch(ex){ThrowEx('解密过程出现异常，可能的原因：'+ex.description)}}");
 
                 sb.AppendLine("EpCaObj.prototype.Bfjg = function () { var signcertview=$$('CASecurityClient').SOF_ExportUserCert(clientID);var issuerDN=$$('CASecurityClient').SOF_GetCertInfo(signcertview,parseInt('0x00000020'));return issuerDN;}");
 
