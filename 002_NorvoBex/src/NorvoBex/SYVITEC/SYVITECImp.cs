@@ -146,9 +146,9 @@ namespace NorvoBex.SYVITEC
                 if (str.Length > Convert.ToInt32(flag))
                 {
                     str1 = str.Substring(0, Convert.ToInt32(flag));
-                    // The consumed chunk is removed with Replace, and the loop then continues on
+                    // The consumed chunk is cut from the front, and the loop then continues on
                     // what remains. In the last pass str1 is the whole remainder.
-                    str = str.Replace(str1, "");
+                    str = str.Substring(Convert.ToInt32(flag));
                 }
 
                 string jia = PublicKeyEncrypt(str1, cer);
