@@ -82,6 +82,7 @@ namespace NorvoBex.XSCA
                 // The arguments (1, "", "") match the ones the client script's SignCert uses.
                 // EncCert in the script passes 2 instead.
                 SnCert = SDK.GetType().InvokeMember("SelectCertificate", BindingFlags.InvokeMethod, null, SDK, new Object[] { 1, "", "" }).ToString();
+            }
                 // An empty result means no certificate was chosen. The user is prompted and the
                 // method returns an empty string rather than throwing.
                 if (SnCert == "")
@@ -92,7 +93,6 @@ namespace NorvoBex.XSCA
                 {
                     sn = SDK.GetType().InvokeMember("GetCertificateProp", BindingFlags.InvokeMethod, null, SDK, new Object[] { SnCert, 7 }).ToString();
                 }
-            }
             return sn;
         }
 
@@ -103,6 +103,7 @@ namespace NorvoBex.XSCA
             if (SnCert == "")
             {
                 SnCert = SDK.GetType().InvokeMember("SelectCertificate", BindingFlags.InvokeMethod, null, SDK, new Object[] { 1, "", "" }).ToString();
+            }
                 if (SnCert == "")
                 {
                     MessageBox.Show("请选择证书!");
@@ -149,7 +150,6 @@ namespace NorvoBex.XSCA
                         unitname = DN.Substring(start, DN.LastIndexOf(",OU=") - start);
                     }
                 }
-            }
             return unitname;
         }
 
@@ -159,6 +159,7 @@ namespace NorvoBex.XSCA
             if (SnCert == "")
             {
                 SnCert = SDK.GetType().InvokeMember("SelectCertificate", BindingFlags.InvokeMethod, null, SDK, new Object[] { 1, "", "" }).ToString();
+            }
                 if (SnCert == "")
                 {
                     MessageBox.Show("请选择证书!");
@@ -167,7 +168,6 @@ namespace NorvoBex.XSCA
                 {
                     Strsn = SDK.GetType().InvokeMember("GetCertificateProp", BindingFlags.InvokeMethod, null, SDK, new Object[] { SnCert, 2 }).ToString();
                 }
-            }
             return Strsn;
         }
 
@@ -177,6 +177,7 @@ namespace NorvoBex.XSCA
             if (SnCert == "")
             {
                 SnCert = SDK.GetType().InvokeMember("SelectCertificate", BindingFlags.InvokeMethod, null, SDK, new Object[] { 1, "", "" }).ToString();
+            }
                 if (SnCert == "")
                 {
                     MessageBox.Show("请选择证书!");
@@ -185,7 +186,6 @@ namespace NorvoBex.XSCA
                 {
                     strdn = SDK.GetType().InvokeMember("GetCertificateProp", BindingFlags.InvokeMethod, null, SDK, new Object[] { SnCert, 3 }).ToString();
                 }
-            }
             return strdn;
         }
 
@@ -212,6 +212,7 @@ namespace NorvoBex.XSCA
             if (SnCert == "")
             {
                 SnCert = SDK.GetType().InvokeMember("SelectCertificate", BindingFlags.InvokeMethod, null, SDK, new Object[] { 1, "", "" }).ToString();
+            }
                 if (SnCert == "")
                 {
                     MessageBox.Show("请选择证书!");
@@ -220,7 +221,6 @@ namespace NorvoBex.XSCA
                 {
                     provider = SDK.GetType().InvokeMember("P7SignMessage", BindingFlags.InvokeMethod, null, SDK, new Object[] { SnCert, strData, "" }).ToString();
                 }
-            }
 
             return provider;
         }
@@ -269,7 +269,7 @@ namespace NorvoBex.XSCA
                 .AppendLine("var SnCert='';var EnCert='';")
                 .AppendLine("EpCaObj.prototype.InitClientCert = function () { SnCert=''; EnCert='';return true;}")
                 .AppendLine("EpCaObj.prototype.ClientSignCertSN = function () {try{ if(SnCert==''){SnCert=$$('SDK').SelectCertificate(1, '', '');}if(SnCert==''){ThrowEx('请选择证书!');}return $$('SDK').GetCertificateProp(SnCert, 7);}catch(ex){ThrowEx('读取证书序列号信息出现异常，请检查锁是否插好!');}}")
-                .AppendLine("EpCaObj.prototype.ClientSignCertCN = function () {try{ if(SnCert==''){EnCert=$$('SDK').SelectCertificate(1, '', '');}if(SnCert==''){ThrowEx('请选择证书!');}var fname = $$('SDK').GetCertificateProp(SnCert, 6);if(fname.lastIndexOf('@')>0){var temp=$$('SDK').GetCertificateProp(SnCert,4);var stop=temp.lastIndexOf('@');temp=temp.substring(0,stop);stop=temp.lastIndexOf('@');return temp.substring(stop+1,temp.length)}else if(fname.lastIndexOf('T=')>0){return fname.substring(fname.lastIndexOf('T=')+2,fname.lastIndexOf(', CN='))}else if(fname.lastIndexOf('OID.2.5.4.45=entCert2')>0){return fname.substring(fname.lastIndexOf('O=')+2,fname.lastIndexOf(', L='))}else{return fname=fname.substring(fname.lastIndexOf('G=')+2,fname.lastIndexOf(', OU='))}}catch(ex){ThrowEx('读取使用者信息出现异常，请检查锁是否插好!');}}")
+                .AppendLine("EpCaObj.prototype.ClientSignCertCN = function () {try{ if(SnCert==''){SnCert=$$('SDK').SelectCertificate(1, '', '');}if(SnCert==''){ThrowEx('请选择证书!');}var fname = $$('SDK').GetCertificateProp(SnCert, 6);if(fname.lastIndexOf('@')>0){var temp=$$('SDK').GetCertificateProp(SnCert,4);var stop=temp.lastIndexOf('@');temp=temp.substring(0,stop);stop=temp.lastIndexOf('@');return temp.substring(stop+1,temp.length)}else if(fname.lastIndexOf('T=')>0){return fname.substring(fname.lastIndexOf('T=')+2,fname.lastIndexOf(', CN='))}else if(fname.lastIndexOf('OID.2.5.4.45=entCert2')>0){return fname.substring(fname.lastIndexOf('O=')+2,fname.lastIndexOf(', L='))}else{return fname=fname.substring(fname.lastIndexOf('G=')+2,fname.lastIndexOf(', OU='))}}catch(ex){ThrowEx('读取使用者信息出现异常，请检查锁是否插好!');}}")
                 .AppendLine("EpCaObj.prototype.SignCert = function () {try{ if(SnCert==''){ SnCert=$$('SDK').SelectCertificate(1, '', '');}if(SnCert==''){ThrowEx('请选择证书!');}return SnCert;}catch(ex){ThrowEx('读取签名证书信息出现异常，请检查锁是否插好!');}}")
                 .AppendLine("EpCaObj.prototype.EncCert = function () {try{if(EnCert==''){ EnCert=$$('SDK').SelectCertificate(2, '', '');}if(EnCert==''){ThrowEx('请选择证书!');}return EnCert;}catch(ex){ThrowEx('读取加密证书信息出现异常，请检查锁是否插好!');}}")
                 .AppendLine("EpCaObj.prototype.DeviceNum = function () {try{ return $$('SDK').ReadUKSerial();}catch(ex){ThrowEx('读取设备唯一标识符信息出现异常，请检查锁是否插好!');}}")
@@ -293,7 +293,7 @@ namespace NorvoBex.XSCA
                     .AppendLine("var SnCert='';var EnCert='';")
                     .AppendLine("EpCaObj.prototype.InitClientCert = function () { SnCert=''; EnCert='';return true;}")
                     .AppendLine("EpCaObj.prototype.ClientSignCertSN = function () {try{ if(SnCert==''){SnCert=$$('SDK').SelectCertificate(1, '', '');}if(SnCert==''){ThrowEx('请选择证书!');}return $$('SDK').GetCertificateProp(SnCert, 7);}catch(ex){ThrowEx('读取证书序列号信息出现异常，请检查锁是否插好!');}}")
-                    .AppendLine("EpCaObj.prototype.ClientSignCertCN = function () {try{ if(SnCert==''){EnCert=$$('SDK').SelectCertificate(1, '', '');}if(SnCert==''){ThrowEx('请选择证书!');}var fname = $$('SDK').GetCertificateProp(SnCert, 6);if(fname.lastIndexOf('@')>0){var temp=$$('SDK').GetCertificateProp(SnCert,4);var stop=temp.lastIndexOf('@');temp=temp.substring(0,stop);stop=temp.lastIndexOf('@');return temp.substring(stop+1,temp.length)}else if(fname.lastIndexOf('T=')>0){return fname.substring(fname.lastIndexOf('T=')+2,fname.lastIndexOf(', CN='))}else if(fname.lastIndexOf('OID.2.5.4.45=entCert2')>0){return fname.substring(fname.lastIndexOf('O=')+2,fname.lastIndexOf(', L='))}else{return fname=fname.substring(fname.lastIndexOf('G=')+2,fname.lastIndexOf(', OU='))}}catch(ex){ThrowEx('读取使用者信息出现异常，请检查锁是否插好!');}}")
+                    .AppendLine("EpCaObj.prototype.ClientSignCertCN = function () {try{ if(SnCert==''){SnCert=$$('SDK').SelectCertificate(1, '', '');}if(SnCert==''){ThrowEx('请选择证书!');}var fname = $$('SDK').GetCertificateProp(SnCert, 6);if(fname.lastIndexOf('@')>0){var temp=$$('SDK').GetCertificateProp(SnCert,4);var stop=temp.lastIndexOf('@');temp=temp.substring(0,stop);stop=temp.lastIndexOf('@');return temp.substring(stop+1,temp.length)}else if(fname.lastIndexOf('T=')>0){return fname.substring(fname.lastIndexOf('T=')+2,fname.lastIndexOf(', CN='))}else if(fname.lastIndexOf('OID.2.5.4.45=entCert2')>0){return fname.substring(fname.lastIndexOf('O=')+2,fname.lastIndexOf(', L='))}else{return fname=fname.substring(fname.lastIndexOf('G=')+2,fname.lastIndexOf(', OU='))}}catch(ex){ThrowEx('读取使用者信息出现异常，请检查锁是否插好!');}}")
                     .AppendLine("EpCaObj.prototype.SignCert = function () {try{ if(SnCert==''){ SnCert=$$('SDK').SelectCertificate(1, '', '');}if(SnCert==''){ThrowEx('请选择证书!');}return SnCert;}catch(ex){ThrowEx('读取签名证书信息出现异常，请检查锁是否插好!');}}")
                     .AppendLine("EpCaObj.prototype.EncCert = function () {try{if(EnCert==''){ EnCert=$$('SDK').SelectCertificate(2, '', '');}if(EnCert==''){ThrowEx('请选择证书!');}return EnCert;}catch(ex){ThrowEx('读取加密证书信息出现异常，请检查锁是否插好!');}}")
                     .AppendLine("EpCaObj.prototype.DeviceNum = function () {try{ return $$('SDK').ReadUKSerial();}catch(ex){ThrowEx('读取设备唯一标识符信息出现异常，请检查锁是否插好!');}}")
