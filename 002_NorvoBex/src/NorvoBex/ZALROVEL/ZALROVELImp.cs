@@ -64,6 +64,8 @@ namespace NorvoBex.ZALROVEL
             }
             catch (Exception ex)
             {
+                usercert = null;
+                throw;
             }
         }
 
@@ -127,6 +129,7 @@ namespace NorvoBex.ZALROVEL
 
         public override string GetCertValidDate()
         {
+            InitSCert();
             return ClientSDK.GetType().InvokeMember(
                 "SOF_GetCertInfo",
                 BindingFlags.InvokeMethod,
@@ -138,6 +141,7 @@ namespace NorvoBex.ZALROVEL
 
         public override string GetCertDN(string WhichDN)
         {
+            InitSCert();
             return ClientSDK.GetType().InvokeMember(
                 "SOF_GetCertInfo",
                 BindingFlags.InvokeMethod,
