@@ -205,9 +205,9 @@ namespace SignatureService
             {
                 //传入证书是编码后的
                 CertificateCollectionXClass cert = new CertificateCollectionXClass();
-                this.m_Cert = cert.CreateCertificateBase64(Cert);
+                CertificateX verifyCert = cert.CreateCertificateBase64(Cert);
                 this.base64x = new Base64XClass();
-                int ret = ((NetONEX.ICertificateX)m_Cert).PKCS1Verify(SignData, this.base64x.EncodeString(Cit));
+                int ret = ((NetONEX.ICertificateX)verifyCert).PKCS1Verify(SignData, this.base64x.EncodeString(Cit));
                 //验证失败
                 if (ret == 0)
                 {
@@ -229,7 +229,7 @@ namespace SignatureService
         {
             try
             {
-                return ResourceStrings.StringTable.K7ZrxUUOGN(968);
+                return DataVerify(sInData, Cert, SignData, 0, sInData, 0, 0);
             }
             catch (Exception ex)
             {
@@ -256,8 +256,8 @@ namespace SignatureService
                 CertData = CertData.Replace(ResourceStrings.StringTable.K7ZrxUUOGN(10510), "");
                 this.base64x = new Base64XClass();
                 CertificateCollectionXClass C_Enc = new CertificateCollectionXClass();
-                this.m_CertSM4 = C_Enc.CreateCertificateBase64(CertData);
-                keyConsSeal = ((NetONEX.ICertificateX)m_CertSM4).EnvSeal(this.base64x.EncodeString(sData));
+                CertificateX recipientCert = C_Enc.CreateCertificateBase64(CertData);
+                keyConsSeal = ((NetONEX.ICertificateX)recipientCert).EnvSeal(this.base64x.EncodeString(sData));
             }
             else
             { //匹配证书
