@@ -424,7 +424,7 @@ namespace CertificateSealing
                 // The length is read before opening, and the loop stops on end of stream as well
                 // as on reaching that length.
                 long fileLength = new FileInfo(dataFile).Length;
-                FileStream input = System.IO.File.Open(dataFile, FileMode.Open);
+                FileStream input = System.IO.File.Open(dataFile, FileMode.Open, FileAccess.Read, FileShare.Read);
                 do
                 {
                     count = input.Read(buffer, 0, 0x300);
@@ -672,7 +672,7 @@ namespace CertificateSealing
                 int count = 0;
                 int total = 0;
                 long fileLength = new FileInfo(dataFile).Length;
-                FileStream input = System.IO.File.Open(dataFile, FileMode.Open);
+                FileStream input = System.IO.File.Open(dataFile, FileMode.Open, FileAccess.Read, FileShare.Read);
                 do
                 {
                     // Reading 768 bytes, a multiple of 3, means no chunk but the last produces
