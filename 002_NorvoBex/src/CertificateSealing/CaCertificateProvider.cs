@@ -648,6 +648,12 @@ namespace CertificateSealing
                         }
                     }
                 }
+                if (provider == IntPtr.Zero)
+                {
+                    output.Close();
+                    tempStream.Close();
+                    return StringTable.K7ZrxUUOGN(968);
+                }
                 Yfw5XL9k3(StringTable.K7ZrxUUOGN(2174));
                 IntPtr hash = IntPtr.Zero;
                 IntPtr key = IntPtr.Zero;
@@ -666,6 +672,13 @@ namespace CertificateSealing
                 // the end passes sessionKey to DecryptFile for this reason.
                 HardwareFingerprintProvider.CryptDeriveKey(provider, HardwareFingerprintProvider.KeyAlgorithmId, hash, 0, ref key);
                 HardwareFingerprintProvider.CryptDestroyHash(hash);
+                if (key == IntPtr.Zero)
+                {
+                    HardwareFingerprintProvider.CryptReleaseContext(provider, 0);
+                    output.Close();
+                    tempStream.Close();
+                    return StringTable.K7ZrxUUOGN(968);
+                }
                 int bufferSize = 777;
                 byte[] buffer = new byte[bufferSize];
                 byte[] encoded = new byte[0x4b0];
