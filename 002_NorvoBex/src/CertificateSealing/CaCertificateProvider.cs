@@ -26,7 +26,7 @@ namespace CertificateSealing
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public CaCertificateProvider()
         {
-            progIds = new string[] { StringTable.K7ZrxUUOGN(171870), StringTable.K7ZrxUUOGN(127362) };
+            progIds = new string[] { StringTable.GetString(171870), StringTable.GetString(127362) };
         }
 
         /// <summary>
@@ -47,7 +47,7 @@ namespace CertificateSealing
         {
             try
             {
-                Type typeFromCLSID = Type.GetTypeFromCLSID(new Guid(StringTable.K7ZrxUUOGN(383740)));
+                Type typeFromCLSID = Type.GetTypeFromCLSID(new Guid(StringTable.GetString(383740)));
                 this.caObject = Activator.CreateInstance(typeFromCLSID);
                 return 1;
             }
@@ -85,32 +85,32 @@ namespace CertificateSealing
             {
                 if (this.PromptAndVerifyPassword(0))
                 {
-                    object signCert = this.caObject.GetType().InvokeMember(StringTable.K7ZrxUUOGN(384080), BindingFlags.InvokeMethod, null, this.caObject, new object[] { StringTable.K7ZrxUUOGN(384112), 7 });
-                    object errorCode = this.caObject.GetType().InvokeMember(StringTable.K7ZrxUUOGN(384008), BindingFlags.InvokeMethod, null, this.caObject, null);
+                    object signCert = this.caObject.GetType().InvokeMember(StringTable.GetString(384080), BindingFlags.InvokeMethod, null, this.caObject, new object[] { StringTable.GetString(384112), 7 });
+                    object errorCode = this.caObject.GetType().InvokeMember(StringTable.GetString(384008), BindingFlags.InvokeMethod, null, this.caObject, null);
                     // After each COM call the error member is queried, and any non-zero value ends
                     // with code 1.
                     if (Convert.ToInt32(errorCode) != 0)
                     {
                         return 1;
                     }
-                    object extensionValue = this.caObject.GetType().InvokeMember(StringTable.K7ZrxUUOGN(384198), BindingFlags.InvokeMethod, null, this.caObject, new object[] { signCert, 2, StringTable.K7ZrxUUOGN(453398), 0 });
-                    errorCode = this.caObject.GetType().InvokeMember(StringTable.K7ZrxUUOGN(384008), BindingFlags.InvokeMethod, null, this.caObject, null);
+                    object extensionValue = this.caObject.GetType().InvokeMember(StringTable.GetString(384198), BindingFlags.InvokeMethod, null, this.caObject, new object[] { signCert, 2, StringTable.GetString(453398), 0 });
+                    errorCode = this.caObject.GetType().InvokeMember(StringTable.GetString(384008), BindingFlags.InvokeMethod, null, this.caObject, null);
                     if (Convert.ToInt32(errorCode) != 0)
                     {
                         return 1;
                     }
-                    object issuerKind = this.caObject.GetType().InvokeMember(StringTable.K7ZrxUUOGN(384560), BindingFlags.InvokeMethod, null, this.caObject, new object[] { extensionValue });
-                    errorCode = this.caObject.GetType().InvokeMember(StringTable.K7ZrxUUOGN(384008), BindingFlags.InvokeMethod, null, this.caObject, null);
+                    object issuerKind = this.caObject.GetType().InvokeMember(StringTable.GetString(384560), BindingFlags.InvokeMethod, null, this.caObject, new object[] { extensionValue });
+                    errorCode = this.caObject.GetType().InvokeMember(StringTable.GetString(384008), BindingFlags.InvokeMethod, null, this.caObject, null);
                     if (Convert.ToInt32(errorCode) != 0)
                     {
                         return 1;
                     }
-                    if (issuerKind.ToString().Equals(StringTable.K7ZrxUUOGN(453420)))
+                    if (issuerKind.ToString().Equals(StringTable.GetString(453420)))
                     {
-                        object firstExtension = this.caObject.GetType().InvokeMember(StringTable.K7ZrxUUOGN(384198), BindingFlags.InvokeMethod, null, this.caObject, new object[] { signCert, 2, StringTable.K7ZrxUUOGN(453480), 0 });
-                        firstError = Convert.ToInt32(this.caObject.GetType().InvokeMember(StringTable.K7ZrxUUOGN(384008), BindingFlags.InvokeMethod, null, this.caObject, null));
-                        object secondExtension = this.caObject.GetType().InvokeMember(StringTable.K7ZrxUUOGN(384198), BindingFlags.InvokeMethod, null, this.caObject, new object[] { signCert, 2, StringTable.K7ZrxUUOGN(453510), 0 });
-                        secondError = Convert.ToInt32(this.caObject.GetType().InvokeMember(StringTable.K7ZrxUUOGN(384008), BindingFlags.InvokeMethod, null, this.caObject, null));
+                        object firstExtension = this.caObject.GetType().InvokeMember(StringTable.GetString(384198), BindingFlags.InvokeMethod, null, this.caObject, new object[] { signCert, 2, StringTable.GetString(453480), 0 });
+                        firstError = Convert.ToInt32(this.caObject.GetType().InvokeMember(StringTable.GetString(384008), BindingFlags.InvokeMethod, null, this.caObject, null));
+                        object secondExtension = this.caObject.GetType().InvokeMember(StringTable.GetString(384198), BindingFlags.InvokeMethod, null, this.caObject, new object[] { signCert, 2, StringTable.GetString(453510), 0 });
+                        secondError = Convert.ToInt32(this.caObject.GetType().InvokeMember(StringTable.GetString(384008), BindingFlags.InvokeMethod, null, this.caObject, null));
                         // A failing first extension gives 4 whatever the second returns, so the
                         // later two tests reduce to the second extension's error alone.
                         if (firstError != 0)
@@ -126,11 +126,11 @@ namespace CertificateSealing
                             return 3;
                         }
                     }
-                    if (!issuerKind.ToString().Equals(StringTable.K7ZrxUUOGN(453540)))
+                    if (!issuerKind.ToString().Equals(StringTable.GetString(453540)))
                     {
                         return 1;
                     }
-                    string certInfo = this.caObject.GetType().InvokeMember(StringTable.K7ZrxUUOGN(384148), BindingFlags.InvokeMethod, null, this.caObject, new object[] { signCert, 7 }).ToString();
+                    string certInfo = this.caObject.GetType().InvokeMember(StringTable.GetString(384148), BindingFlags.InvokeMethod, null, this.caObject, new object[] { signCert, 7 }).ToString();
                     char[] separator = new char[] { '\n' };
                     string[] infoLines = certInfo.Split(separator);
                     // Requires at least six lines in the info text. Fewer throws, and the catch
@@ -139,7 +139,7 @@ namespace CertificateSealing
                     {
                         return 2;
                     }
-                    if (infoLines[3].ToString() == StringTable.K7ZrxUUOGN(453608))
+                    if (infoLines[3].ToString() == StringTable.GetString(453608))
                     {
                         return 4;
                     }
@@ -165,41 +165,41 @@ namespace CertificateSealing
             object loginResult;
             if (CaCertificateProvider.loginState == 1)
             {
-                loginResult = this.caObject.GetType().InvokeMember(StringTable.K7ZrxUUOGN(383816), BindingFlags.InvokeMethod, null, this.caObject, new object[] { 2 });
+                loginResult = this.caObject.GetType().InvokeMember(StringTable.GetString(383816), BindingFlags.InvokeMethod, null, this.caObject, new object[] { 2 });
                 if (Convert.ToInt32(loginResult) == 0)
                 {
                     return true;
                 }
             }
-            this.caObject.GetType().InvokeMember(StringTable.K7ZrxUUOGN(383844), BindingFlags.InvokeMethod, null, this.caObject, new object[0]);
-            object deviceCount = this.caObject.GetType().InvokeMember(StringTable.K7ZrxUUOGN(383874), BindingFlags.InvokeMethod, null, this.caObject, new object[0]);
+            this.caObject.GetType().InvokeMember(StringTable.GetString(383844), BindingFlags.InvokeMethod, null, this.caObject, new object[0]);
+            object deviceCount = this.caObject.GetType().InvokeMember(StringTable.GetString(383874), BindingFlags.InvokeMethod, null, this.caObject, new object[0]);
             // Only a negative count is rejected. A count of 0 still reaches the open call.
             if (Convert.ToInt32(deviceCount) < 0)
             {
-                MessageBox.Show(StringTable.K7ZrxUUOGN(383912));
+                MessageBox.Show(StringTable.GetString(383912));
                 return false;
             }
-            object openResult = this.caObject.GetType().InvokeMember(StringTable.K7ZrxUUOGN(383934), BindingFlags.InvokeMethod, null, this.caObject, new object[] { deviceCount });
-            openResult = this.caObject.GetType().InvokeMember(StringTable.K7ZrxUUOGN(383974), BindingFlags.InvokeMethod, null, this.caObject, new object[0]);
-            object errorCode = this.caObject.GetType().InvokeMember(StringTable.K7ZrxUUOGN(384008), BindingFlags.InvokeMethod, null, this.caObject, new object[0]);
+            object openResult = this.caObject.GetType().InvokeMember(StringTable.GetString(383934), BindingFlags.InvokeMethod, null, this.caObject, new object[] { deviceCount });
+            openResult = this.caObject.GetType().InvokeMember(StringTable.GetString(383974), BindingFlags.InvokeMethod, null, this.caObject, new object[0]);
+            object errorCode = this.caObject.GetType().InvokeMember(StringTable.GetString(384008), BindingFlags.InvokeMethod, null, this.caObject, new object[0]);
             if (Convert.ToInt32(errorCode) != 0)
             {
                 // The reset is repeated on open failure so a half-open device is not left behind.
-                this.caObject.GetType().InvokeMember(StringTable.K7ZrxUUOGN(383844), BindingFlags.InvokeMethod, null, this.caObject, new object[0]);
+                this.caObject.GetType().InvokeMember(StringTable.GetString(383844), BindingFlags.InvokeMethod, null, this.caObject, new object[0]);
                 return false;
             }
             NorvoBex.frmPassWord word = new NorvoBex.frmPassWord();
             word.ShowDialog();
             string passText = word.passText;
-            object verifyResult = this.caObject.GetType().InvokeMember(StringTable.K7ZrxUUOGN(384028), BindingFlags.InvokeMethod, null, this.caObject, new object[] { 2, passText });
+            object verifyResult = this.caObject.GetType().InvokeMember(StringTable.GetString(384028), BindingFlags.InvokeMethod, null, this.caObject, new object[] { 2, passText });
             // A wrong PIN resets the device again before reporting, so the next call starts from a
             // closed state.
-            if (verifyResult.ToString() == StringTable.K7ZrxUUOGN(968))
+            if (verifyResult.ToString() == StringTable.GetString(968))
             {
                 return true;
             }
-            this.caObject.GetType().InvokeMember(StringTable.K7ZrxUUOGN(383844), BindingFlags.InvokeMethod, null, this.caObject, new object[0]);
-            MessageBox.Show(StringTable.K7ZrxUUOGN(311092));
+            this.caObject.GetType().InvokeMember(StringTable.GetString(383844), BindingFlags.InvokeMethod, null, this.caObject, new object[0]);
+            MessageBox.Show(StringTable.GetString(311092));
             return false;
         }
         /// <summary>
@@ -209,8 +209,8 @@ namespace CertificateSealing
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public override string GetCertSN()
         {
-            object signCert = this.caObject.GetType().InvokeMember(StringTable.K7ZrxUUOGN(384080), BindingFlags.InvokeMethod, null, this.caObject, new object[] { StringTable.K7ZrxUUOGN(384112), 7 });
-            object serialNumber = this.caObject.GetType().InvokeMember(StringTable.K7ZrxUUOGN(384148), BindingFlags.InvokeMethod, null, this.caObject, new object[] { signCert, 3 });
+            object signCert = this.caObject.GetType().InvokeMember(StringTable.GetString(384080), BindingFlags.InvokeMethod, null, this.caObject, new object[] { StringTable.GetString(384112), 7 });
+            object serialNumber = this.caObject.GetType().InvokeMember(StringTable.GetString(384148), BindingFlags.InvokeMethod, null, this.caObject, new object[] { signCert, 3 });
             return serialNumber.ToString();
         }
         /// <summary>
@@ -222,10 +222,10 @@ namespace CertificateSealing
         {
             try
             {
-                object signCert = this.caObject.GetType().InvokeMember(StringTable.K7ZrxUUOGN(384080), BindingFlags.InvokeMethod, null, this.caObject, new object[] { StringTable.K7ZrxUUOGN(384112), 7 });
+                object signCert = this.caObject.GetType().InvokeMember(StringTable.GetString(384080), BindingFlags.InvokeMethod, null, this.caObject, new object[] { StringTable.GetString(384112), 7 });
                 // Any failure reading the unit name yields an empty string instead of an
                 // exception, so the writers still emit the field.
-                object unitName = this.caObject.GetType().InvokeMember(StringTable.K7ZrxUUOGN(384198), BindingFlags.InvokeMethod, null, this.caObject, new object[] { signCert, 1, StringTable.K7ZrxUUOGN(384236), 0 });
+                object unitName = this.caObject.GetType().InvokeMember(StringTable.GetString(384198), BindingFlags.InvokeMethod, null, this.caObject, new object[] { signCert, 1, StringTable.GetString(384236), 0 });
                 return unitName.ToString();
             }
             catch (Exception)
@@ -240,8 +240,8 @@ namespace CertificateSealing
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public override string GetCertValidDate()
         {
-            object encryptCert = this.caObject.GetType().InvokeMember(StringTable.K7ZrxUUOGN(384080), BindingFlags.InvokeMethod, null, this.caObject, new object[] { StringTable.K7ZrxUUOGN(384256), 8 });
-            object validity = this.caObject.GetType().InvokeMember(StringTable.K7ZrxUUOGN(384148), BindingFlags.InvokeMethod, null, this.caObject, new object[] { encryptCert, 6 });
+            object encryptCert = this.caObject.GetType().InvokeMember(StringTable.GetString(384080), BindingFlags.InvokeMethod, null, this.caObject, new object[] { StringTable.GetString(384256), 8 });
+            object validity = this.caObject.GetType().InvokeMember(StringTable.GetString(384148), BindingFlags.InvokeMethod, null, this.caObject, new object[] { encryptCert, 6 });
             // Requires at least 23 characters. Characters 14 to 22 are split 5, 2 and 2, so a
             // slice "ABCDEFGHI" becomes "ABCDE-FG-HI".
             string datePart = validity.ToString().Substring(14, 9);
@@ -256,7 +256,7 @@ namespace CertificateSealing
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public override string GetCertDN(string cert)
         {
-            return StringTable.K7ZrxUUOGN(384292);
+            return StringTable.GetString(384292);
         }
         /// <summary>
         /// 获取证书内容
@@ -265,7 +265,7 @@ namespace CertificateSealing
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public override string GetCertConext()
         {
-            object signCert = this.caObject.GetType().InvokeMember(StringTable.K7ZrxUUOGN(384080), BindingFlags.InvokeMethod, null, this.caObject, new object[] { StringTable.K7ZrxUUOGN(384112), 7 });
+            object signCert = this.caObject.GetType().InvokeMember(StringTable.GetString(384080), BindingFlags.InvokeMethod, null, this.caObject, new object[] { StringTable.GetString(384112), 7 });
             return signCert.ToString();
         }
         /// <summary>
@@ -277,9 +277,9 @@ namespace CertificateSealing
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public override string SignData(string data, short signType)
         {
-            object signCert = this.caObject.GetType().InvokeMember(StringTable.K7ZrxUUOGN(384080), BindingFlags.InvokeMethod, null, this.caObject, new object[] { StringTable.K7ZrxUUOGN(384112), 7 });
-            object encodedData = this.caObject.GetType().InvokeMember(StringTable.K7ZrxUUOGN(384560), BindingFlags.InvokeMethod, null, this.caObject, new object[] { data });
-            object signature = this.caObject.GetType().InvokeMember(StringTable.K7ZrxUUOGN(384598), BindingFlags.InvokeMethod, null, this.caObject, new object[] { StringTable.K7ZrxUUOGN(384112), 4, signCert, encodedData });
+            object signCert = this.caObject.GetType().InvokeMember(StringTable.GetString(384080), BindingFlags.InvokeMethod, null, this.caObject, new object[] { StringTable.GetString(384112), 7 });
+            object encodedData = this.caObject.GetType().InvokeMember(StringTable.GetString(384560), BindingFlags.InvokeMethod, null, this.caObject, new object[] { data });
+            object signature = this.caObject.GetType().InvokeMember(StringTable.GetString(384598), BindingFlags.InvokeMethod, null, this.caObject, new object[] { StringTable.GetString(384112), 4, signCert, encodedData });
             return signature.ToString();
         }
         /// <summary>
@@ -298,19 +298,19 @@ namespace CertificateSealing
         {
             try
             {
-                object verified = this.caObject.GetType().InvokeMember(StringTable.K7ZrxUUOGN(384630), BindingFlags.InvokeMethod, null, this.caObject, new object[] { signedData, certContent });
-                string decoded = this.caObject.GetType().InvokeMember(StringTable.K7ZrxUUOGN(384666), BindingFlags.InvokeMethod, null, this.caObject, new object[] { verified }).ToString();
+                object verified = this.caObject.GetType().InvokeMember(StringTable.GetString(384630), BindingFlags.InvokeMethod, null, this.caObject, new object[] { signedData, certContent });
+                string decoded = this.caObject.GetType().InvokeMember(StringTable.GetString(384666), BindingFlags.InvokeMethod, null, this.caObject, new object[] { verified }).ToString();
                 // Success only when the decoded signed content equals originalData exactly. Any
                 // exception gives the failure result.
                 if (decoded.Equals(originalData))
                 {
-                    return StringTable.K7ZrxUUOGN(4098);
+                    return StringTable.GetString(4098);
                 }
-                return StringTable.K7ZrxUUOGN(968);
+                return StringTable.GetString(968);
             }
             catch
             {
-                return StringTable.K7ZrxUUOGN(968);
+                return StringTable.GetString(968);
             }
         }
         /// <summary>
@@ -320,7 +320,7 @@ namespace CertificateSealing
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public override string GetCertEncrypt()
         {
-            object encryptCert = this.caObject.GetType().InvokeMember(StringTable.K7ZrxUUOGN(384080), BindingFlags.InvokeMethod, null, this.caObject, new object[] { StringTable.K7ZrxUUOGN(384256), 8 });
+            object encryptCert = this.caObject.GetType().InvokeMember(StringTable.GetString(384080), BindingFlags.InvokeMethod, null, this.caObject, new object[] { StringTable.GetString(384256), 8 });
             return encryptCert.ToString();
         }
 
@@ -339,19 +339,19 @@ namespace CertificateSealing
             // and null paths both take the token branch.
             if (File.Exists(certPath))
             {
-                Yfw5XL9k3(StringTable.K7ZrxUUOGN(453632));
-                string certText = File.ReadAllText(certPath).Replace(StringTable.K7ZrxUUOGN(7414), "").Replace(StringTable.K7ZrxUUOGN(7472), "");
-                certText = certText.Replace(StringTable.K7ZrxUUOGN(10504), "");
-                certText = certText.Replace(StringTable.K7ZrxUUOGN(10510), "");
-                object encodedKey = this.caObject.GetType().InvokeMember(StringTable.K7ZrxUUOGN(384560), BindingFlags.InvokeMethod, null, this.caObject, new object[] { sessionKey });
-                result = this.caObject.GetType().InvokeMember(StringTable.K7ZrxUUOGN(384794), BindingFlags.InvokeMethod, null, this.caObject, new object[] { certText, 101, encodedKey }).ToString();
+                Yfw5XL9k3(StringTable.GetString(453632));
+                string certText = File.ReadAllText(certPath).Replace(StringTable.GetString(7414), "").Replace(StringTable.GetString(7472), "");
+                certText = certText.Replace(StringTable.GetString(10504), "");
+                certText = certText.Replace(StringTable.GetString(10510), "");
+                object encodedKey = this.caObject.GetType().InvokeMember(StringTable.GetString(384560), BindingFlags.InvokeMethod, null, this.caObject, new object[] { sessionKey });
+                result = this.caObject.GetType().InvokeMember(StringTable.GetString(384794), BindingFlags.InvokeMethod, null, this.caObject, new object[] { certText, 101, encodedKey }).ToString();
             }
             else
             {
-                Yfw5XL9k3(StringTable.K7ZrxUUOGN(453660));
-                object encryptCert = this.caObject.GetType().InvokeMember(StringTable.K7ZrxUUOGN(384080), BindingFlags.InvokeMethod, null, this.caObject, new object[] { StringTable.K7ZrxUUOGN(384256), 8 });
-                object encodedKey = this.caObject.GetType().InvokeMember(StringTable.K7ZrxUUOGN(384560), BindingFlags.InvokeMethod, null, this.caObject, new object[] { sessionKey });
-                result = this.caObject.GetType().InvokeMember(StringTable.K7ZrxUUOGN(384794), BindingFlags.InvokeMethod, null, this.caObject, new object[] { encryptCert, 101, encodedKey }).ToString();
+                Yfw5XL9k3(StringTable.GetString(453660));
+                object encryptCert = this.caObject.GetType().InvokeMember(StringTable.GetString(384080), BindingFlags.InvokeMethod, null, this.caObject, new object[] { StringTable.GetString(384256), 8 });
+                object encodedKey = this.caObject.GetType().InvokeMember(StringTable.GetString(384560), BindingFlags.InvokeMethod, null, this.caObject, new object[] { sessionKey });
+                result = this.caObject.GetType().InvokeMember(StringTable.GetString(384794), BindingFlags.InvokeMethod, null, this.caObject, new object[] { encryptCert, 101, encodedKey }).ToString();
             }
             return result;
         }
@@ -365,7 +365,7 @@ namespace CertificateSealing
         {
             // Unwraps with the token's encryption container, the reverse of the token branch of
             // GetEncryptSK.
-            object decryptedKey = this.caObject.GetType().InvokeMember(StringTable.K7ZrxUUOGN(384870), BindingFlags.InvokeMethod, null, this.caObject, new object[] { StringTable.K7ZrxUUOGN(384256), 5, encryptedKey });
+            object decryptedKey = this.caObject.GetType().InvokeMember(StringTable.GetString(384870), BindingFlags.InvokeMethod, null, this.caObject, new object[] { StringTable.GetString(384256), 5, encryptedKey });
             return decryptedKey.ToString();
         }
         /// <summary>
@@ -388,32 +388,32 @@ namespace CertificateSealing
         {
             try
             {
-                string value = string.Format(StringTable.K7ZrxUUOGN(1592), new object[0]);
+                string value = string.Format(StringTable.GetString(1592), new object[0]);
                 Yfw5XL9k3(value);
-                string tempFile = targetFile + StringTable.K7ZrxUUOGN(1700);
+                string tempFile = targetFile + StringTable.GetString(1700);
                 FileStream output = System.IO.File.Open(targetFile, FileMode.Create, FileAccess.Write);
                 FileStream tempStream = System.IO.File.Open(tempFile, FileMode.Create, FileAccess.Write);
-                Yfw5XL9k3(StringTable.K7ZrxUUOGN(1712));
-                MW7CIr6DO(output, StringTable.K7ZrxUUOGN(1728));
-                MW7CIr6DO(output, StringTable.K7ZrxUUOGN(1812));
-                qiXtFCP7p(output, StringTable.K7ZrxUUOGN(1944), headerField1);
-                qiXtFCP7p(output, StringTable.K7ZrxUUOGN(1974), headerField2);
-                Yfw5XL9k3(StringTable.K7ZrxUUOGN(453688));
+                Yfw5XL9k3(StringTable.GetString(1712));
+                MW7CIr6DO(output, StringTable.GetString(1728));
+                MW7CIr6DO(output, StringTable.GetString(1812));
+                qiXtFCP7p(output, StringTable.GetString(1944), headerField1);
+                qiXtFCP7p(output, StringTable.GetString(1974), headerField2);
+                Yfw5XL9k3(StringTable.GetString(453688));
                 // An empty hardware key, meaning the issuer kind matched neither known value,
                 // aborts the write after closing both streams.
                 value = this.ReadHardwareKey();
                 if (value == "")
                 {
-                    Yfw5XL9k3(StringTable.K7ZrxUUOGN(5716));
+                    Yfw5XL9k3(StringTable.GetString(5716));
                     output.Close();
                     tempStream.Close();
-                    return StringTable.K7ZrxUUOGN(968);
+                    return StringTable.GetString(968);
                 }
-                qiXtFCP7p(output, StringTable.K7ZrxUUOGN(453710), value);
-                qiXtFCP7p(output, StringTable.K7ZrxUUOGN(2034), this.GetCertSN());
-                value = string.Format(StringTable.K7ZrxUUOGN(2066), new object[0]);
+                qiXtFCP7p(output, StringTable.GetString(453710), value);
+                qiXtFCP7p(output, StringTable.GetString(2034), this.GetCertSN());
+                value = string.Format(StringTable.GetString(2066), new object[0]);
                 Yfw5XL9k3(value);
-                MW7CIr6DO(output, StringTable.K7ZrxUUOGN(2120));
+                MW7CIr6DO(output, StringTable.GetString(2120));
                 // 0x309 = 777 bytes, the same layout as the encrypting path, although here only
                 // 768 bytes per pass are used.
                 int bufferSize = 0x309;
@@ -440,63 +440,63 @@ namespace CertificateSealing
                 while (total < fileLength);
                 input.Close();
                 tempStream.Close();
-                MW7CIr6DO(output, StringTable.K7ZrxUUOGN(2278));
-                value = string.Format(StringTable.K7ZrxUUOGN(2358), new object[0]);
+                MW7CIr6DO(output, StringTable.GetString(2278));
+                value = string.Format(StringTable.GetString(2358), new object[0]);
                 Yfw5XL9k3(value);
                 string signature = SignFile(dataFile, signType);
-                qiXtFCP7p(output, StringTable.K7ZrxUUOGN(2496), signature);
+                qiXtFCP7p(output, StringTable.GetString(2496), signature);
                 string certContent = ComFunction.GetCertContent(certFile);
-                qiXtFCP7p(output, StringTable.K7ZrxUUOGN(2590), certContent);
+                qiXtFCP7p(output, StringTable.GetString(2590), certContent);
                 string encryptCert = this.GetCertEncrypt();
-                qiXtFCP7p(output, StringTable.K7ZrxUUOGN(2632), encryptCert);
+                qiXtFCP7p(output, StringTable.GetString(2632), encryptCert);
                 string signCert = this.GetCertConext();
-                qiXtFCP7p(output, StringTable.K7ZrxUUOGN(2674), signCert);
-                qiXtFCP7p(output, StringTable.K7ZrxUUOGN(2702), "");
-                qiXtFCP7p(output, StringTable.K7ZrxUUOGN(2780), ownerField1);
-                qiXtFCP7p(output, StringTable.K7ZrxUUOGN(2804), ownerField2);
+                qiXtFCP7p(output, StringTable.GetString(2674), signCert);
+                qiXtFCP7p(output, StringTable.GetString(2702), "");
+                qiXtFCP7p(output, StringTable.GetString(2780), ownerField1);
+                qiXtFCP7p(output, StringTable.GetString(2804), ownerField2);
                 string unitName = this.GetCertUnitName();
-                qiXtFCP7p(output, StringTable.K7ZrxUUOGN(2832), unitName);
-                string timestamp = DateTime.Now.ToString(StringTable.K7ZrxUUOGN(2852));
-                qiXtFCP7p(output, StringTable.K7ZrxUUOGN(2894), timestamp);
+                qiXtFCP7p(output, StringTable.GetString(2832), unitName);
+                string timestamp = DateTime.Now.ToString(StringTable.GetString(2852));
+                qiXtFCP7p(output, StringTable.GetString(2894), timestamp);
                 value = this.GetCurrentMachineKey();
-                qiXtFCP7p(output, StringTable.K7ZrxUUOGN(2918), this.GetCurrentMachineKey());
+                qiXtFCP7p(output, StringTable.GetString(2918), this.GetCurrentMachineKey());
                 // Hashing the timestamp together with the machine key ties this value to this
                 // write time. The verifyField and extra-field hashes below follow the same rule.
                 value = timestamp + value;
                 value = ComFunction.HashString(value);
-                qiXtFCP7p(output, StringTable.K7ZrxUUOGN(2942), value);
-                qiXtFCP7p(output, StringTable.K7ZrxUUOGN(2974), verifyField);
+                qiXtFCP7p(output, StringTable.GetString(2942), value);
+                qiXtFCP7p(output, StringTable.GetString(2974), verifyField);
                 value = timestamp + verifyField;
                 value = ComFunction.HashString(value);
-                qiXtFCP7p(output, StringTable.K7ZrxUUOGN(2992), value);
+                qiXtFCP7p(output, StringTable.GetString(2992), value);
                 // The temp stream was closed after the body loop, so the hash covers the complete
                 // body.
                 string fileHash = this.HashFile(tempFile);
                 System.IO.File.Delete(tempFile);
-                qiXtFCP7p(output, StringTable.K7ZrxUUOGN(3096), fileHash);
-                qiXtFCP7p(output, StringTable.K7ZrxUUOGN(3110), StringTable.K7ZrxUUOGN(3130));
+                qiXtFCP7p(output, StringTable.GetString(3096), fileHash);
+                qiXtFCP7p(output, StringTable.GetString(3110), StringTable.GetString(3130));
                 // The joined summary covers file hash, signature, owner fields and unit name. Its
                 // order must match whatever later splits it.
-                string[] parts = new string[] { fileHash, StringTable.K7ZrxUUOGN(3138), signature, StringTable.K7ZrxUUOGN(3138), ownerField1, StringTable.K7ZrxUUOGN(3138), ownerField2, StringTable.K7ZrxUUOGN(3138), unitName, StringTable.K7ZrxUUOGN(3144) };
+                string[] parts = new string[] { fileHash, StringTable.GetString(3138), signature, StringTable.GetString(3138), ownerField1, StringTable.GetString(3138), ownerField2, StringTable.GetString(3138), unitName, StringTable.GetString(3144) };
                 string text = string.Concat(parts);
-                string encrypted = this.EncryptStr(StringTable.K7ZrxUUOGN(3178), text);
-                qiXtFCP7p(output, StringTable.K7ZrxUUOGN(3210), encrypted);
-                qiXtFCP7p(output, StringTable.K7ZrxUUOGN(3228), extraField1);
-                qiXtFCP7p(output, StringTable.K7ZrxUUOGN(3248), extraField2);
+                string encrypted = this.EncryptStr(StringTable.GetString(3178), text);
+                qiXtFCP7p(output, StringTable.GetString(3210), encrypted);
+                qiXtFCP7p(output, StringTable.GetString(3228), extraField1);
+                qiXtFCP7p(output, StringTable.GetString(3248), extraField2);
                 value = timestamp + extraField1 + extraField2;
                 value = ComFunction.HashString(value);
-                qiXtFCP7p(output, StringTable.K7ZrxUUOGN(3274), value);
-                MW7CIr6DO(output, StringTable.K7ZrxUUOGN(3308));
+                qiXtFCP7p(output, StringTable.GetString(3274), value);
+                MW7CIr6DO(output, StringTable.GetString(3308));
                 output.Flush();
                 output.Close();
-                Yfw5XL9k3(StringTable.K7ZrxUUOGN(4862));
-                return StringTable.K7ZrxUUOGN(4098);
+                Yfw5XL9k3(StringTable.GetString(4862));
+                return StringTable.GetString(4098);
             }
             catch (Exception exception)
             {
-                Yfw5XL9k3(StringTable.K7ZrxUUOGN(4146) + exception.StackTrace + exception.ToString());
+                Yfw5XL9k3(StringTable.GetString(4146) + exception.StackTrace + exception.ToString());
             }
-            return StringTable.K7ZrxUUOGN(968);
+            return StringTable.GetString(968);
         }
         /// <summary>
         /// 数字信封生成
@@ -519,21 +519,21 @@ namespace CertificateSealing
         {
             try
             {
-                Yfw5XL9k3(StringTable.K7ZrxUUOGN(512));
-                Yfw5XL9k3(StringTable.K7ZrxUUOGN(592));
+                Yfw5XL9k3(StringTable.GetString(512));
+                Yfw5XL9k3(StringTable.GetString(592));
                 if (string.IsNullOrEmpty(dataFile) || string.IsNullOrEmpty(targetFile))
                 {
-                    return StringTable.K7ZrxUUOGN(968);
+                    return StringTable.GetString(968);
                 }
-                Yfw5XL9k3(StringTable.K7ZrxUUOGN(648));
+                Yfw5XL9k3(StringTable.GetString(648));
                 // Only sign types 0 and 1 are accepted.
                 if ((signType < 0) || (signType > 1))
                 {
-                    return StringTable.K7ZrxUUOGN(968);
+                    return StringTable.GetString(968);
                 }
-                Yfw5XL9k3(StringTable.K7ZrxUUOGN(696));
-                string sessionKey = Guid.NewGuid().ToString().Replace(StringTable.K7ZrxUUOGN(122), "") + Guid.NewGuid().ToString().Replace(StringTable.K7ZrxUUOGN(122), "") + Guid.NewGuid().ToString().Replace(StringTable.K7ZrxUUOGN(122), "") + Guid.NewGuid().ToString().Replace(StringTable.K7ZrxUUOGN(122), "");
-                Yfw5XL9k3(StringTable.K7ZrxUUOGN(794));
+                Yfw5XL9k3(StringTable.GetString(696));
+                string sessionKey = Guid.NewGuid().ToString().Replace(StringTable.GetString(122), "") + Guid.NewGuid().ToString().Replace(StringTable.GetString(122), "") + Guid.NewGuid().ToString().Replace(StringTable.GetString(122), "") + Guid.NewGuid().ToString().Replace(StringTable.GetString(122), "");
+                Yfw5XL9k3(StringTable.GetString(794));
                 string encryptedKey = "";
                 // The cast keeps only the low 16 bits, so for example 65535 becomes -1 and selects
                 // the certificate-file branch.
@@ -544,7 +544,7 @@ namespace CertificateSealing
                 // below.
                 if (envelopeMode == -1)
                 {
-                    Yfw5XL9k3(StringTable.K7ZrxUUOGN(974));
+                    Yfw5XL9k3(StringTable.GetString(974));
                     encryptedKey = this.GetEncryptSK(sessionKey, certFile);
                 }
                 else if (envelopeMode == 0)
@@ -555,21 +555,21 @@ namespace CertificateSealing
                 }
                 else if (envelopeMode == 1)
                 {
-                    Yfw5XL9k3(StringTable.K7ZrxUUOGN(1000));
+                    Yfw5XL9k3(StringTable.GetString(1000));
                     // The key is unwrapped again at once to confirm the token can reverse its own
                     // wrapping before any output is written.
                     encryptedKey = this.GetEncryptSK(sessionKey, "");
-                    Yfw5XL9k3(StringTable.K7ZrxUUOGN(1024));
+                    Yfw5XL9k3(StringTable.GetString(1024));
                     string decryptedKey = this.GetDecryptSK(encryptedKey);
                     if (decryptedKey != sessionKey)
                     {
-                        Yfw5XL9k3(StringTable.K7ZrxUUOGN(1066));
-                        return StringTable.K7ZrxUUOGN(968);
+                        Yfw5XL9k3(StringTable.GetString(1066));
+                        return StringTable.GetString(968);
                     }
                 }
                 else if (envelopeMode == 2)
                 {
-                    Yfw5XL9k3(StringTable.K7ZrxUUOGN(1126));
+                    Yfw5XL9k3(StringTable.GetString(1126));
                     // firstKey keeps the outer layer's input, so the check after unwrapping
                     // compares against the certFile-wrapped value, not the raw session key.
                     string firstKey = encryptedKey = this.GetEncryptSK(sessionKey, certFile);
@@ -577,62 +577,62 @@ namespace CertificateSealing
                     string decryptedFirstKey = this.GetDecryptSK(encryptedKey);
                     if (decryptedFirstKey != firstKey)
                     {
-                        Yfw5XL9k3(StringTable.K7ZrxUUOGN(1066));
-                        return StringTable.K7ZrxUUOGN(968);
+                        Yfw5XL9k3(StringTable.GetString(1066));
+                        return StringTable.GetString(968);
                     }
                 }
                 // This also catches unlisted modes and an empty result from GetEncryptSK.
                 if (string.IsNullOrEmpty(encryptedKey))
                 {
-                    Yfw5XL9k3(StringTable.K7ZrxUUOGN(1424));
-                    return StringTable.K7ZrxUUOGN(968);
+                    Yfw5XL9k3(StringTable.GetString(1424));
+                    return StringTable.GetString(968);
                 }
-                string value = string.Format(StringTable.K7ZrxUUOGN(1592), new object[0]);
+                string value = string.Format(StringTable.GetString(1592), new object[0]);
                 Yfw5XL9k3(value);
-                value = string.Format(StringTable.K7ZrxUUOGN(1592), new object[0]);
+                value = string.Format(StringTable.GetString(1592), new object[0]);
                 Yfw5XL9k3(value);
                 // An existing target that cannot be deleted aborts with the failure result instead
                 // of being partly overwritten.
                 if (System.IO.File.Exists(targetFile))
                 {
-                    Yfw5XL9k3(StringTable.K7ZrxUUOGN(1620));
+                    Yfw5XL9k3(StringTable.GetString(1620));
                     try
                     {
                         System.IO.File.Delete(targetFile);
                     }
                     catch (Exception exception)
                     {
-                        Yfw5XL9k3(StringTable.K7ZrxUUOGN(1646));
-                        Yfw5XL9k3(StringTable.K7ZrxUUOGN(1658) + exception.Message);
-                        return StringTable.K7ZrxUUOGN(968);
+                        Yfw5XL9k3(StringTable.GetString(1646));
+                        Yfw5XL9k3(StringTable.GetString(1658) + exception.Message);
+                        return StringTable.GetString(968);
                     }
                 }
                 // The temp file receives the same Base64 body bytes as the target, so HashFile
                 // hashes exactly the body section. It is deleted once hashed.
-                string tempFile = targetFile + StringTable.K7ZrxUUOGN(1700);
+                string tempFile = targetFile + StringTable.GetString(1700);
                 FileStream output = System.IO.File.Open(targetFile, FileMode.Create, FileAccess.Write);
                 FileStream tempStream = System.IO.File.Open(tempFile, FileMode.Create, FileAccess.Write);
-                Yfw5XL9k3(StringTable.K7ZrxUUOGN(1712));
-                MW7CIr6DO(output, StringTable.K7ZrxUUOGN(1728));
-                MW7CIr6DO(output, StringTable.K7ZrxUUOGN(1812));
-                qiXtFCP7p(output, StringTable.K7ZrxUUOGN(1944), headerField1);
-                qiXtFCP7p(output, StringTable.K7ZrxUUOGN(1974), headerField2);
-                Yfw5XL9k3(StringTable.K7ZrxUUOGN(453688));
+                Yfw5XL9k3(StringTable.GetString(1712));
+                MW7CIr6DO(output, StringTable.GetString(1728));
+                MW7CIr6DO(output, StringTable.GetString(1812));
+                qiXtFCP7p(output, StringTable.GetString(1944), headerField1);
+                qiXtFCP7p(output, StringTable.GetString(1974), headerField2);
+                Yfw5XL9k3(StringTable.GetString(453688));
                 value = this.ReadHardwareKey();
                 if (value == "")
                 {
-                    Yfw5XL9k3(StringTable.K7ZrxUUOGN(5716));
+                    Yfw5XL9k3(StringTable.GetString(5716));
                     output.Close();
                     tempStream.Close();
-                    return StringTable.K7ZrxUUOGN(968);
+                    return StringTable.GetString(968);
                 }
-                qiXtFCP7p(output, StringTable.K7ZrxUUOGN(453710), value);
-                qiXtFCP7p(output, StringTable.K7ZrxUUOGN(2034), this.GetCertSN());
-                value = string.Format(StringTable.K7ZrxUUOGN(2066), new object[0]);
+                qiXtFCP7p(output, StringTable.GetString(453710), value);
+                qiXtFCP7p(output, StringTable.GetString(2034), this.GetCertSN());
+                value = string.Format(StringTable.GetString(2066), new object[0]);
                 Yfw5XL9k3(value);
-                MW7CIr6DO(output, StringTable.K7ZrxUUOGN(2120));
+                MW7CIr6DO(output, StringTable.GetString(2120));
                 IntPtr provider = IntPtr.Zero;
-                Yfw5XL9k3(StringTable.K7ZrxUUOGN(2150));
+                Yfw5XL9k3(StringTable.GetString(2150));
                 // The context is tried with each flag set in turn, and the first success stops the
                 // chain. Later steps use whatever handle is left in provider.
                 if (!HardwareFingerprintProvider.CryptAcquireContextW(ref provider, null, null, HardwareFingerprintProvider.PrimaryProviderType, 0))
@@ -652,9 +652,9 @@ namespace CertificateSealing
                 {
                     output.Close();
                     tempStream.Close();
-                    return StringTable.K7ZrxUUOGN(968);
+                    return StringTable.GetString(968);
                 }
-                Yfw5XL9k3(StringTable.K7ZrxUUOGN(2174));
+                Yfw5XL9k3(StringTable.GetString(2174));
                 IntPtr hash = IntPtr.Zero;
                 IntPtr key = IntPtr.Zero;
                 HardwareFingerprintProvider.CryptCreateHash(provider, HardwareFingerprintProvider.HashAlgorithmId, 0, 0, ref hash);
@@ -677,7 +677,7 @@ namespace CertificateSealing
                     HardwareFingerprintProvider.CryptReleaseContext(provider, 0);
                     output.Close();
                     tempStream.Close();
-                    return StringTable.K7ZrxUUOGN(968);
+                    return StringTable.GetString(968);
                 }
                 int bufferSize = 777;
                 byte[] buffer = new byte[bufferSize];
@@ -711,92 +711,92 @@ namespace CertificateSealing
                 tempStream.Close();
                 if (key != IntPtr.Zero) HardwareFingerprintProvider.CryptDestroyKey(key);
                 if (provider != IntPtr.Zero) HardwareFingerprintProvider.CryptReleaseContext(provider, 0);
-                MW7CIr6DO(output, StringTable.K7ZrxUUOGN(2278));
-                value = string.Format(StringTable.K7ZrxUUOGN(2358), new object[0]);
+                MW7CIr6DO(output, StringTable.GetString(2278));
+                value = string.Format(StringTable.GetString(2358), new object[0]);
                 Yfw5XL9k3(value);
                 string signature = SignFile(dataFile, signType);
-                qiXtFCP7p(output, StringTable.K7ZrxUUOGN(2496), signature);
+                qiXtFCP7p(output, StringTable.GetString(2496), signature);
                 // Unlike the unencrypted writer, this path also stores hashes of the signature and
                 // of the wrapped key.
-                qiXtFCP7p(output, StringTable.K7ZrxUUOGN(2538), ComFunction.HashString(signature));
+                qiXtFCP7p(output, StringTable.GetString(2538), ComFunction.HashString(signature));
                 string certContent = ComFunction.GetCertContent(certFile);
-                qiXtFCP7p(output, StringTable.K7ZrxUUOGN(2590), certContent);
+                qiXtFCP7p(output, StringTable.GetString(2590), certContent);
                 string encryptCert = this.GetCertEncrypt();
-                qiXtFCP7p(output, StringTable.K7ZrxUUOGN(2632), encryptCert);
+                qiXtFCP7p(output, StringTable.GetString(2632), encryptCert);
                 string signCert = this.GetCertConext();
-                qiXtFCP7p(output, StringTable.K7ZrxUUOGN(2674), signCert);
-                qiXtFCP7p(output, StringTable.K7ZrxUUOGN(2702), encryptedKey);
-                qiXtFCP7p(output, StringTable.K7ZrxUUOGN(2736), ComFunction.HashString(encryptedKey));
-                qiXtFCP7p(output, StringTable.K7ZrxUUOGN(2780), ownerField1);
-                qiXtFCP7p(output, StringTable.K7ZrxUUOGN(2804), ownerField2);
+                qiXtFCP7p(output, StringTable.GetString(2674), signCert);
+                qiXtFCP7p(output, StringTable.GetString(2702), encryptedKey);
+                qiXtFCP7p(output, StringTable.GetString(2736), ComFunction.HashString(encryptedKey));
+                qiXtFCP7p(output, StringTable.GetString(2780), ownerField1);
+                qiXtFCP7p(output, StringTable.GetString(2804), ownerField2);
                 string unitName = this.GetCertUnitName();
-                qiXtFCP7p(output, StringTable.K7ZrxUUOGN(2832), unitName);
-                string timestamp = DateTime.Now.ToString(StringTable.K7ZrxUUOGN(2852));
-                qiXtFCP7p(output, StringTable.K7ZrxUUOGN(2894), timestamp);
+                qiXtFCP7p(output, StringTable.GetString(2832), unitName);
+                string timestamp = DateTime.Now.ToString(StringTable.GetString(2852));
+                qiXtFCP7p(output, StringTable.GetString(2894), timestamp);
                 value = this.GetCurrentMachineKey();
-                qiXtFCP7p(output, StringTable.K7ZrxUUOGN(2918), this.GetCurrentMachineKey());
+                qiXtFCP7p(output, StringTable.GetString(2918), this.GetCurrentMachineKey());
                 value = timestamp + value;
                 value = ComFunction.HashString(value);
-                qiXtFCP7p(output, StringTable.K7ZrxUUOGN(2942), value);
-                qiXtFCP7p(output, StringTable.K7ZrxUUOGN(2974), verifyField);
+                qiXtFCP7p(output, StringTable.GetString(2942), value);
+                qiXtFCP7p(output, StringTable.GetString(2974), verifyField);
                 value = timestamp + verifyField;
                 value = ComFunction.HashString(value);
-                qiXtFCP7p(output, StringTable.K7ZrxUUOGN(2992), value);
+                qiXtFCP7p(output, StringTable.GetString(2992), value);
                 string fileHash = this.HashFile(tempFile);
                 System.IO.File.Delete(tempFile);
-                qiXtFCP7p(output, StringTable.K7ZrxUUOGN(3096), fileHash);
-                qiXtFCP7p(output, StringTable.K7ZrxUUOGN(3110), StringTable.K7ZrxUUOGN(3130));
-                string[] parts = new string[] { fileHash, StringTable.K7ZrxUUOGN(3138), signature, StringTable.K7ZrxUUOGN(3138), ownerField1, StringTable.K7ZrxUUOGN(3138), ownerField2, StringTable.K7ZrxUUOGN(3138), unitName, StringTable.K7ZrxUUOGN(3144) };
+                qiXtFCP7p(output, StringTable.GetString(3096), fileHash);
+                qiXtFCP7p(output, StringTable.GetString(3110), StringTable.GetString(3130));
+                string[] parts = new string[] { fileHash, StringTable.GetString(3138), signature, StringTable.GetString(3138), ownerField1, StringTable.GetString(3138), ownerField2, StringTable.GetString(3138), unitName, StringTable.GetString(3144) };
                 string text = string.Concat(parts);
-                string encrypted = this.EncryptStr(StringTable.K7ZrxUUOGN(3178), text);
-                qiXtFCP7p(output, StringTable.K7ZrxUUOGN(3210), encrypted);
-                qiXtFCP7p(output, StringTable.K7ZrxUUOGN(3228), extraField1);
-                qiXtFCP7p(output, StringTable.K7ZrxUUOGN(3248), extraField2);
+                string encrypted = this.EncryptStr(StringTable.GetString(3178), text);
+                qiXtFCP7p(output, StringTable.GetString(3210), encrypted);
+                qiXtFCP7p(output, StringTable.GetString(3228), extraField1);
+                qiXtFCP7p(output, StringTable.GetString(3248), extraField2);
                 value = timestamp + extraField1 + extraField2;
                 value = ComFunction.HashString(value);
-                qiXtFCP7p(output, StringTable.K7ZrxUUOGN(3274), value);
-                MW7CIr6DO(output, StringTable.K7ZrxUUOGN(3308));
+                qiXtFCP7p(output, StringTable.GetString(3274), value);
+                MW7CIr6DO(output, StringTable.GetString(3308));
                 output.Flush();
                 output.Close();
-                Yfw5XL9k3(StringTable.K7ZrxUUOGN(3330));
-                value = string.Format(StringTable.K7ZrxUUOGN(3410), new object[0]);
+                Yfw5XL9k3(StringTable.GetString(3330));
+                value = string.Format(StringTable.GetString(3410), new object[0]);
                 Yfw5XL9k3(value);
                 try
                 {
                     // When a saved encryption certificate exists beside the executable, it must
                     // equal the token's current one, or the already written file is reported as
                     // failed. A missing file is only logged.
-                    string savedCertFile = Application.StartupPath + StringTable.K7ZrxUUOGN(842);
-                    Yfw5XL9k3(StringTable.K7ZrxUUOGN(3440) + savedCertFile);
+                    string savedCertFile = Application.StartupPath + StringTable.GetString(842);
+                    Yfw5XL9k3(StringTable.GetString(3440) + savedCertFile);
                     if (System.IO.File.Exists(savedCertFile))
                     {
-                        Yfw5XL9k3(StringTable.K7ZrxUUOGN(3454));
+                        Yfw5XL9k3(StringTable.GetString(3454));
                         string savedCert = System.IO.File.ReadAllText(savedCertFile);
                         if (encryptCert != savedCert)
                         {
-                            Yfw5XL9k3(StringTable.K7ZrxUUOGN(3480));
-                            return StringTable.K7ZrxUUOGN(968);
+                            Yfw5XL9k3(StringTable.GetString(3480));
+                            return StringTable.GetString(968);
                         }
                     }
                     else
                     {
-                        Yfw5XL9k3(StringTable.K7ZrxUUOGN(3592));
+                        Yfw5XL9k3(StringTable.GetString(3592));
                     }
                 }
                 catch (Exception exception)
                 {
-                    Yfw5XL9k3(StringTable.K7ZrxUUOGN(3620));
-                    Yfw5XL9k3(StringTable.K7ZrxUUOGN(3630) + exception.Message);
-                    return StringTable.K7ZrxUUOGN(968);
+                    Yfw5XL9k3(StringTable.GetString(3620));
+                    Yfw5XL9k3(StringTable.GetString(3630) + exception.Message);
+                    return StringTable.GetString(968);
                 }
-                Yfw5XL9k3(StringTable.K7ZrxUUOGN(3704));
+                Yfw5XL9k3(StringTable.GetString(3704));
                 string signCertText = signCert;
                 string encryptCertText = encryptCert;
                 string signSubject = "";
                 string encryptSubject = "";
                 try
                 {
-                    Yfw5XL9k3(StringTable.K7ZrxUUOGN(3760) + signCertText);
+                    Yfw5XL9k3(StringTable.GetString(3760) + signCertText);
                     // The signing and encryption certificates must share the same subject. A parse
                     // failure counts as a mismatch.
                     byte[] signCertBytes = Encoding.Default.GetBytes(signCertText);
@@ -807,40 +807,40 @@ namespace CertificateSealing
                     encryptSubject = encryptCertificate.Subject;
                     if (signSubject != encryptSubject)
                     {
-                        Yfw5XL9k3(StringTable.K7ZrxUUOGN(3800));
-                        return StringTable.K7ZrxUUOGN(968);
+                        Yfw5XL9k3(StringTable.GetString(3800));
+                        return StringTable.GetString(968);
                     }
                 }
                 catch (Exception)
                 {
-                    Yfw5XL9k3(StringTable.K7ZrxUUOGN(3878));
-                    return StringTable.K7ZrxUUOGN(968);
+                    Yfw5XL9k3(StringTable.GetString(3878));
+                    return StringTable.GetString(968);
                 }
-                Yfw5XL9k3(StringTable.K7ZrxUUOGN(4036));
-                string decryptedFile = targetFile + StringTable.K7ZrxUUOGN(4056);
+                Yfw5XL9k3(StringTable.GetString(4036));
+                string decryptedFile = targetFile + StringTable.GetString(4056);
                 // Final self-check: the written file must decrypt with the session key and verify
                 // against the signing certificate. Only then is success returned, and the
                 // decrypted copy is removed on both paths.
                 if (this.DecryptFile(targetFile, decryptedFile, sessionKey, null))
                 {
-                    Yfw5XL9k3(StringTable.K7ZrxUUOGN(4068));
+                    Yfw5XL9k3(StringTable.GetString(4068));
                     string verifyResult = FileVerify(decryptedFile, signCert, signature, signType, null, 0, 1);
-                    if (verifyResult == StringTable.K7ZrxUUOGN(4098))
+                    if (verifyResult == StringTable.GetString(4098))
                     {
                         System.IO.File.Delete(decryptedFile);
-                        value = string.Format(StringTable.K7ZrxUUOGN(4116), new object[0]);
+                        value = string.Format(StringTable.GetString(4116), new object[0]);
                         Yfw5XL9k3(value);
-                        return StringTable.K7ZrxUUOGN(4098);
+                        return StringTable.GetString(4098);
                     }
                 }
                 System.IO.File.Delete(decryptedFile);
-                Yfw5XL9k3(StringTable.K7ZrxUUOGN(1658));
+                Yfw5XL9k3(StringTable.GetString(1658));
             }
             catch (Exception exception)
             {
-                Yfw5XL9k3(StringTable.K7ZrxUUOGN(4146) + exception.StackTrace + exception.ToString());
+                Yfw5XL9k3(StringTable.GetString(4146) + exception.StackTrace + exception.ToString());
             }
-            return StringTable.K7ZrxUUOGN(968);
+            return StringTable.GetString(968);
         }
         /// <summary>
         /// 获取登录设备容器SN+sUKMacId
@@ -849,21 +849,21 @@ namespace CertificateSealing
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public string ReadHardwareKey()
         {
-            Yfw5XL9k3(StringTable.K7ZrxUUOGN(453738));
+            Yfw5XL9k3(StringTable.GetString(453738));
             string result = "";
-            object signCert = this.caObject.GetType().InvokeMember(StringTable.K7ZrxUUOGN(384080), BindingFlags.InvokeMethod, null, this.caObject, new object[] { StringTable.K7ZrxUUOGN(384112), 7 });
-            object extensionValue = this.caObject.GetType().InvokeMember(StringTable.K7ZrxUUOGN(384198), BindingFlags.InvokeMethod, null, this.caObject, new object[] { signCert, 2, StringTable.K7ZrxUUOGN(453398), 0 });
-            object issuerKind = this.caObject.GetType().InvokeMember(StringTable.K7ZrxUUOGN(384560), BindingFlags.InvokeMethod, null, this.caObject, new object[] { extensionValue });
-            if (issuerKind.ToString().Equals(StringTable.K7ZrxUUOGN(453420)))
+            object signCert = this.caObject.GetType().InvokeMember(StringTable.GetString(384080), BindingFlags.InvokeMethod, null, this.caObject, new object[] { StringTable.GetString(384112), 7 });
+            object extensionValue = this.caObject.GetType().InvokeMember(StringTable.GetString(384198), BindingFlags.InvokeMethod, null, this.caObject, new object[] { signCert, 2, StringTable.GetString(453398), 0 });
+            object issuerKind = this.caObject.GetType().InvokeMember(StringTable.GetString(384560), BindingFlags.InvokeMethod, null, this.caObject, new object[] { extensionValue });
+            if (issuerKind.ToString().Equals(StringTable.GetString(453420)))
             {
-                object firstPart = this.caObject.GetType().InvokeMember(StringTable.K7ZrxUUOGN(384198), BindingFlags.InvokeMethod, null, this.caObject, new object[] { signCert, 2, StringTable.K7ZrxUUOGN(398308), 0 });
-                object secondPart = this.caObject.GetType().InvokeMember(StringTable.K7ZrxUUOGN(384198), BindingFlags.InvokeMethod, null, this.caObject, new object[] { signCert, 2, StringTable.K7ZrxUUOGN(398338), 0 });
+                object firstPart = this.caObject.GetType().InvokeMember(StringTable.GetString(384198), BindingFlags.InvokeMethod, null, this.caObject, new object[] { signCert, 2, StringTable.GetString(398308), 0 });
+                object secondPart = this.caObject.GetType().InvokeMember(StringTable.GetString(384198), BindingFlags.InvokeMethod, null, this.caObject, new object[] { signCert, 2, StringTable.GetString(398338), 0 });
                 result = firstPart.ToString() + secondPart.ToString();
             }
-            if (issuerKind.ToString().Equals(StringTable.K7ZrxUUOGN(453540)))
+            if (issuerKind.ToString().Equals(StringTable.GetString(453540)))
             {
-                object serialNumber = this.caObject.GetType().InvokeMember(StringTable.K7ZrxUUOGN(384148), BindingFlags.InvokeMethod, null, this.caObject, new object[] { signCert, 3 });
-                object deviceId = this.caObject.GetType().InvokeMember(StringTable.K7ZrxUUOGN(384198), BindingFlags.InvokeMethod, null, this.caObject, new object[] { signCert, 2, StringTable.K7ZrxUUOGN(453782), 0 });
+                object serialNumber = this.caObject.GetType().InvokeMember(StringTable.GetString(384148), BindingFlags.InvokeMethod, null, this.caObject, new object[] { signCert, 3 });
+                object deviceId = this.caObject.GetType().InvokeMember(StringTable.GetString(384198), BindingFlags.InvokeMethod, null, this.caObject, new object[] { signCert, 2, StringTable.GetString(453782), 0 });
                 if ((deviceId != null) && (deviceId.ToString() != ""))
                 {
                     string deviceText = deviceId.ToString();

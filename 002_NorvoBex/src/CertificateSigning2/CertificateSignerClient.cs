@@ -29,9 +29,9 @@ namespace CertificateSigning2
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public CertificateSignerClient()
 		{
-			progIds = new string[] { ResourceStrings.StringTable.K7ZrxUUOGN(48170), ResourceStrings.StringTable.K7ZrxUUOGN(109282) };
+			progIds = new string[] { ResourceStrings.StringTable.GetString(48170), ResourceStrings.StringTable.GetString(109282) };
 			paramName = "";
-			paramValue = ResourceStrings.StringTable.K7ZrxUUOGN(109340);
+			paramValue = ResourceStrings.StringTable.GetString(109340);
 			mode = 0;
 			paramIndex = 0;
 		}
@@ -47,7 +47,7 @@ namespace CertificateSigning2
 			{
 				// Any failure to resolve or create the COM object returns 0 and leaves caObject
 				// unchanged; callers must check the result before using the other methods.
-				Type type = Type.GetTypeFromCLSID(new Guid(ResourceStrings.StringTable.K7ZrxUUOGN(94838)));
+				Type type = Type.GetTypeFromCLSID(new Guid(ResourceStrings.StringTable.GetString(94838)));
 				caObject = Activator.CreateInstance(type);
 				return 1;
 			}
@@ -102,7 +102,7 @@ namespace CertificateSigning2
 			// NullReferenceException, which the callers wrapping it in try/catch turn into an
 			// empty string.
 			Type type = caObject.GetType();
-			string name = ResourceStrings.StringTable.K7ZrxUUOGN(94914);
+			string name = ResourceStrings.StringTable.GetString(94914);
 			System.Reflection.BindingFlags invokeAttr = System.Reflection.BindingFlags.InvokeMethod;
 			object target = caObject;
 			object[] args = new object[] { paramName, paramIndex, paramValue };
@@ -113,14 +113,14 @@ namespace CertificateSigning2
 			if (Convert.ToInt32(obj2) != 0)
 			{
 				object obj3;
-				obj3 = caObject.GetType().InvokeMember(ResourceStrings.StringTable.K7ZrxUUOGN(94938), System.Reflection.BindingFlags.InvokeMethod, null, caObject, null);
+				obj3 = caObject.GetType().InvokeMember(ResourceStrings.StringTable.GetString(94938), System.Reflection.BindingFlags.InvokeMethod, null, caObject, null);
 				MessageBox.Show(obj3.ToString());
 				return obj.ToString();
 			}
 			else
 			{
 				Type type2 = caObject.GetType();
-				string name2 = ResourceStrings.StringTable.K7ZrxUUOGN(94978);
+				string name2 = ResourceStrings.StringTable.GetString(94978);
 				System.Reflection.BindingFlags invokeAttr2 = System.Reflection.BindingFlags.InvokeMethod;
 				object target2 = caObject;
 				args = new object[] { certType };
@@ -128,10 +128,10 @@ namespace CertificateSigning2
 				// The main call can return a value even when the plugin records an error, so the
 				// error code is checked afterwards and the result is still returned after the
 				// message.
-				if (Convert.ToInt32(caObject.GetType().InvokeMember(ResourceStrings.StringTable.K7ZrxUUOGN(95002), System.Reflection.BindingFlags.InvokeMethod, null, caObject, null)) != 0)
+				if (Convert.ToInt32(caObject.GetType().InvokeMember(ResourceStrings.StringTable.GetString(95002), System.Reflection.BindingFlags.InvokeMethod, null, caObject, null)) != 0)
 				{
 					object obj4;
-					obj4 = caObject.GetType().InvokeMember(ResourceStrings.StringTable.K7ZrxUUOGN(94938), System.Reflection.BindingFlags.InvokeMethod, null, caObject, null);
+					obj4 = caObject.GetType().InvokeMember(ResourceStrings.StringTable.GetString(94938), System.Reflection.BindingFlags.InvokeMethod, null, caObject, null);
 					MessageBox.Show(obj4.ToString());
 				}
 				return obj.ToString();
@@ -142,7 +142,7 @@ namespace CertificateSigning2
 		{
 			object obj = "";
 			Type type = caObject.GetType();
-			string name = ResourceStrings.StringTable.K7ZrxUUOGN(94914);
+			string name = ResourceStrings.StringTable.GetString(94914);
 			System.Reflection.BindingFlags invokeAttr = System.Reflection.BindingFlags.InvokeMethod;
 			object target = caObject;
 			object[] args = new object[] { paramName, paramIndex, paramValue };
@@ -153,21 +153,21 @@ namespace CertificateSigning2
 			if (Convert.ToInt32(obj2) != 0)
 			{
 				object obj3;
-				obj3 = caObject.GetType().InvokeMember(ResourceStrings.StringTable.K7ZrxUUOGN(94938), System.Reflection.BindingFlags.InvokeMethod, null, caObject, null);
+				obj3 = caObject.GetType().InvokeMember(ResourceStrings.StringTable.GetString(94938), System.Reflection.BindingFlags.InvokeMethod, null, caObject, null);
 				return obj.ToString();
 			}
 			else
 			{
 				Type type2 = caObject.GetType();
-				string name2 = ResourceStrings.StringTable.K7ZrxUUOGN(95044);
+				string name2 = ResourceStrings.StringTable.GetString(95044);
 				System.Reflection.BindingFlags invokeAttr2 = System.Reflection.BindingFlags.InvokeMethod;
 				object target2 = caObject;
 				args = new object[] { cert, fieldId };
 				obj = type2.InvokeMember(name2, invokeAttr2, null, target2, args);
-				if (Convert.ToInt32(caObject.GetType().InvokeMember(ResourceStrings.StringTable.K7ZrxUUOGN(95002), System.Reflection.BindingFlags.InvokeMethod, null, caObject, null)) != 0)
+				if (Convert.ToInt32(caObject.GetType().InvokeMember(ResourceStrings.StringTable.GetString(95002), System.Reflection.BindingFlags.InvokeMethod, null, caObject, null)) != 0)
 				{
 					object obj4;
-					obj4 = caObject.GetType().InvokeMember(ResourceStrings.StringTable.K7ZrxUUOGN(94938), System.Reflection.BindingFlags.InvokeMethod, null, caObject, null);
+					obj4 = caObject.GetType().InvokeMember(ResourceStrings.StringTable.GetString(94938), System.Reflection.BindingFlags.InvokeMethod, null, caObject, null);
 				}
 				return obj.ToString();
 			}
@@ -177,7 +177,7 @@ namespace CertificateSigning2
 		{
 			object obj = "";
 			Type type = caObject.GetType();
-			string name = ResourceStrings.StringTable.K7ZrxUUOGN(94914);
+			string name = ResourceStrings.StringTable.GetString(94914);
 			System.Reflection.BindingFlags invokeAttr = System.Reflection.BindingFlags.InvokeMethod;
 			object target = caObject;
 			object[] args = new object[] { paramName, paramIndex, paramValue };
@@ -186,22 +186,22 @@ namespace CertificateSigning2
 			if (Convert.ToInt32(obj2) != 0)
 			{
 				object obj3;
-				obj3 = caObject.GetType().InvokeMember(ResourceStrings.StringTable.K7ZrxUUOGN(94938), System.Reflection.BindingFlags.InvokeMethod, null, caObject, null);
+				obj3 = caObject.GetType().InvokeMember(ResourceStrings.StringTable.GetString(94938), System.Reflection.BindingFlags.InvokeMethod, null, caObject, null);
 				MessageBox.Show(obj3.ToString());
 				return obj.ToString();
 			}
 			else
 			{
 				Type type2 = caObject.GetType();
-				string name2 = ResourceStrings.StringTable.K7ZrxUUOGN(95076);
+				string name2 = ResourceStrings.StringTable.GetString(95076);
 				System.Reflection.BindingFlags invokeAttr2 = System.Reflection.BindingFlags.InvokeMethod;
 				object target2 = caObject;
 				args = new object[] { data, flag };
 				obj = type2.InvokeMember(name2, invokeAttr2, null, target2, args);
-				if (Convert.ToInt32(caObject.GetType().InvokeMember(ResourceStrings.StringTable.K7ZrxUUOGN(95002), System.Reflection.BindingFlags.InvokeMethod, null, caObject, null)) != 0)
+				if (Convert.ToInt32(caObject.GetType().InvokeMember(ResourceStrings.StringTable.GetString(95002), System.Reflection.BindingFlags.InvokeMethod, null, caObject, null)) != 0)
 				{
 					object obj4;
-					obj4 = caObject.GetType().InvokeMember(ResourceStrings.StringTable.K7ZrxUUOGN(94938), System.Reflection.BindingFlags.InvokeMethod, null, caObject, null);
+					obj4 = caObject.GetType().InvokeMember(ResourceStrings.StringTable.GetString(94938), System.Reflection.BindingFlags.InvokeMethod, null, caObject, null);
 					MessageBox.Show(obj4.ToString());
 				}
 				return obj.ToString();
@@ -211,7 +211,7 @@ namespace CertificateSigning2
 		public string VerifySignature(string data, string certificate, string signature, int flag)
 		{
 			Type type = caObject.GetType();
-			string name = ResourceStrings.StringTable.K7ZrxUUOGN(94914);
+			string name = ResourceStrings.StringTable.GetString(94914);
 			System.Reflection.BindingFlags invokeAttr = System.Reflection.BindingFlags.InvokeMethod;
 			object target = caObject;
 			object[] args = new object[] { paramName, paramIndex, paramValue };
@@ -220,7 +220,7 @@ namespace CertificateSigning2
 			// if setup reported failure.
 			obj = type.InvokeMember(name, invokeAttr, null, target, args);
 			Type type2 = caObject.GetType();
-			string name2 = ResourceStrings.StringTable.K7ZrxUUOGN(95102);
+			string name2 = ResourceStrings.StringTable.GetString(95102);
 			System.Reflection.BindingFlags invokeAttr2 = System.Reflection.BindingFlags.InvokeMethod;
 			object target2 = caObject;
 			args = new object[] { data, certificate, signature, flag };
@@ -234,7 +234,7 @@ namespace CertificateSigning2
 		{
 			try
 			{
-				SetCallParameters(ResourceStrings.StringTable.K7ZrxUUOGN(95140), 0, "");
+				SetCallParameters(ResourceStrings.StringTable.GetString(95140), 0, "");
 				object obj = QueryCertificate(2);
 				// An empty certificate from the query is passed on as an empty serial number
 				// instead of being parsed.
@@ -251,7 +251,7 @@ namespace CertificateSigning2
 		{
 			try
 			{
-				SetCallParameters(ResourceStrings.StringTable.K7ZrxUUOGN(95140), 0, "");
+				SetCallParameters(ResourceStrings.StringTable.GetString(95140), 0, "");
 				object obj = QueryCertificate(2);
 				// Unlike GetCertSN there is no empty check here; an empty certificate goes
 				// straight to the field lookup.
@@ -267,13 +267,13 @@ namespace CertificateSigning2
 		{
 			try
 			{
-				SetCallParameters(ResourceStrings.StringTable.K7ZrxUUOGN(95140), 0, "");
+				SetCallParameters(ResourceStrings.StringTable.GetString(95140), 0, "");
 				object obj = QueryCertificate(2);
 				// Takes the first six characters of the field and prefixes a fixed string so the
 				// result has at least eight characters to cut into yyyy-MM-dd parts; a field
 				// shorter than six characters throws and the catch returns an empty string.
 				string i = GetCertField(obj.ToString(), 12).Substring(0, 6);
-				string o = ResourceStrings.StringTable.K7ZrxUUOGN(95152) + i;
+				string o = ResourceStrings.StringTable.GetString(95152) + i;
 				// Slices positions 0-4, 4-6 and 6-8 of the combined string, so the prefix must
 				// supply the leading digits of the year.
 				string p = o.Substring(0, 4) + '-' + o.Substring(4, 2) + '-' + o.Substring(6, 2);
@@ -289,21 +289,21 @@ namespace CertificateSigning2
 		{
 			// Not wrapped in try/catch, so plugin or null failures propagate to the caller; the
 			// filter argument is not used.
-			SetCallParameters(ResourceStrings.StringTable.K7ZrxUUOGN(95140), 0, "");
+			SetCallParameters(ResourceStrings.StringTable.GetString(95140), 0, "");
 			object obj = QueryCertificate(2);
 			return GetCertField(obj.ToString(), 20);
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override string GetCertConext()
 		{
-			SetCallParameters(ResourceStrings.StringTable.K7ZrxUUOGN(95140), 0, "");
+			SetCallParameters(ResourceStrings.StringTable.GetString(95140), 0, "");
 			return QueryCertificate(2);
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override string SignData(string data, short flag)
 		{
 			//证书签名
-			SetCallParameters(ResourceStrings.StringTable.K7ZrxUUOGN(95140), 0, "");
+			SetCallParameters(ResourceStrings.StringTable.GetString(95140), 0, "");
 			// The incoming flag is ignored and 0 is always passed to the plugin.
 			return SignWithCertificate(data, 0);
 		}
@@ -313,17 +313,17 @@ namespace CertificateSigning2
 			//证书验证签名
 			try
 			{
-				SetCallParameters(ResourceStrings.StringTable.K7ZrxUUOGN(95140), 0, "");
+				SetCallParameters(ResourceStrings.StringTable.GetString(95140), 0, "");
 				string result = VerifySignature(data, certificate, signature, 0);
 				// The plugin's result and the returned value are compared against, and mapped
 				// between, fixed table strings; any other result, including an exception, maps to
 				// the single fallback string.
-				if (result == ResourceStrings.StringTable.K7ZrxUUOGN(968)) return ResourceStrings.StringTable.K7ZrxUUOGN(4098);
-				return ResourceStrings.StringTable.K7ZrxUUOGN(968);
+				if (result == ResourceStrings.StringTable.GetString(968)) return ResourceStrings.StringTable.GetString(4098);
+				return ResourceStrings.StringTable.GetString(968);
 			}
 			catch
 			{
-				return ResourceStrings.StringTable.K7ZrxUUOGN(968);
+				return ResourceStrings.StringTable.GetString(968);
 			}
 	    }
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -343,7 +343,7 @@ namespace CertificateSigning2
 			string cert = certificate;
 			string sign = signature;
 			NetONEX.SVSClientXClass SVS_Utils = new NetONEX.SVSClientXClass();
-			SVS_Utils.ServerAddress = ResourceStrings.StringTable.K7ZrxUUOGN(95160);
+			SVS_Utils.ServerAddress = ResourceStrings.StringTable.GetString(95160);
 			// Verification server address comes from the string table, while the port is fixed at
 			// 9188.
 			SVS_Utils.ServerPort = 9188;
@@ -354,17 +354,17 @@ namespace CertificateSigning2
 			// here.
 			string encodedData = EncodeBase64(data);
 			int flag = SVS_Utils.SVSVerifyPKCS1(cert, sign, encodedData);
-			Console.WriteLine(ResourceStrings.StringTable.K7ZrxUUOGN(95190) + (flag == 200 ? ResourceStrings.StringTable.K7ZrxUUOGN(95232) : (ResourceStrings.StringTable.K7ZrxUUOGN(95214) + flag)));
+			Console.WriteLine(ResourceStrings.StringTable.GetString(95190) + (flag == 200 ? ResourceStrings.StringTable.GetString(95232) : (ResourceStrings.StringTable.GetString(95214) + flag)));
 			// Only status 200 counts as verified; any other status code is returned as its decimal
 			// text so the caller can tell the cases apart.
-			if (flag == 200) return ResourceStrings.StringTable.K7ZrxUUOGN(968); else return flag.ToString();
+			if (flag == 200) return ResourceStrings.StringTable.GetString(968); else return flag.ToString();
 
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override string GetCertEncrypt()
 		{
 			//证书加密证书
-			SetCallParameters(ResourceStrings.StringTable.K7ZrxUUOGN(95140), 0, "");
+			SetCallParameters(ResourceStrings.StringTable.GetString(95140), 0, "");
 			// Type 1 is queried here where the signing paths use type 2.
 			return QueryCertificate(1);
 			
@@ -375,27 +375,27 @@ namespace CertificateSigning2
 			//对称密钥加密
 			if (File.Exists(certPath))
 			{
-				Yfw5XL9k3(ResourceStrings.StringTable.K7ZrxUUOGN(95240));
-				var pk2 = File.ReadAllText(certPath).Replace(ResourceStrings.StringTable.K7ZrxUUOGN(7414), "").Replace(ResourceStrings.StringTable.K7ZrxUUOGN(7472), "");
-				pk2 = pk2.Replace(ResourceStrings.StringTable.K7ZrxUUOGN(10504), "");
-				pk2 = pk2.Replace(ResourceStrings.StringTable.K7ZrxUUOGN(10510), "");
+				Yfw5XL9k3(ResourceStrings.StringTable.GetString(95240));
+				var pk2 = File.ReadAllText(certPath).Replace(ResourceStrings.StringTable.GetString(7414), "").Replace(ResourceStrings.StringTable.GetString(7472), "");
+				pk2 = pk2.Replace(ResourceStrings.StringTable.GetString(10504), "");
+				pk2 = pk2.Replace(ResourceStrings.StringTable.GetString(10510), "");
 				// caObject must already be initialised even on the file path, since the wrap call
 				// goes through the plugin.
-				return caObject.GetType().InvokeMember(ResourceStrings.StringTable.K7ZrxUUOGN(95274), System.Reflection.BindingFlags.InvokeMethod, null, caObject, new object[] { sessionKey, pk2 }).ToString();
+				return caObject.GetType().InvokeMember(ResourceStrings.StringTable.GetString(95274), System.Reflection.BindingFlags.InvokeMethod, null, caObject, new object[] { sessionKey, pk2 }).ToString();
 			}
 			else
 			{
-				Yfw5XL9k3(ResourceStrings.StringTable.K7ZrxUUOGN(95308));
-				SetCallParameters(ResourceStrings.StringTable.K7ZrxUUOGN(95140), 0, "");
+				Yfw5XL9k3(ResourceStrings.StringTable.GetString(95308));
+				SetCallParameters(ResourceStrings.StringTable.GetString(95140), 0, "");
 				string result = QueryCertificate(1).ToString();
-				return caObject.GetType().InvokeMember(ResourceStrings.StringTable.K7ZrxUUOGN(95274), System.Reflection.BindingFlags.InvokeMethod, null, caObject, new object[] { sessionKey, result }).ToString();
+				return caObject.GetType().InvokeMember(ResourceStrings.StringTable.GetString(95274), System.Reflection.BindingFlags.InvokeMethod, null, caObject, new object[] { sessionKey, result }).ToString();
 			}
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override string GetDecryptSK(string encryptedKey)
 		{
 			// No try/catch; plugin errors or a null result surface to the caller as exceptions.
-			return caObject.GetType().InvokeMember(ResourceStrings.StringTable.K7ZrxUUOGN(95342), System.Reflection.BindingFlags.InvokeMethod, null, caObject, new object[] { encryptedKey }).ToString();
+			return caObject.GetType().InvokeMember(ResourceStrings.StringTable.GetString(95342), System.Reflection.BindingFlags.InvokeMethod, null, caObject, new object[] { encryptedKey }).ToString();
 		 }
 		#region"自定义"
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -406,61 +406,61 @@ namespace CertificateSigning2
 			// middle block; keep shared lines in step when editing either branch.
 			if (UseCustomLayOut)
 			{
-				script.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(95376));
-				script.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(95552));
-				script.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(95990));
-				script.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(96644));
-				script.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(97342));
-				script.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(98054));
-				script.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(98470));
-				script.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(98596));
-				script.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(98964));
-				script.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(99330));
-				script.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(99598));
-				script.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(99864));
-				script.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(100260));
-				script.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(100498));
-				script.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(100746));
-				script.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(101368));
-				script.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(101654));
-				script.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(101954));
-				script.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(102346));
-				script.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(102770));
-				script.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(103266));
-				script.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(103692));
-				script.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(104252));
-				script.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(104498));
+				script.AppendLine(ResourceStrings.StringTable.GetString(95376));
+				script.AppendLine(ResourceStrings.StringTable.GetString(95552));
+				script.AppendLine(ResourceStrings.StringTable.GetString(95990));
+				script.AppendLine(ResourceStrings.StringTable.GetString(96644));
+				script.AppendLine(ResourceStrings.StringTable.GetString(97342));
+				script.AppendLine(ResourceStrings.StringTable.GetString(98054));
+				script.AppendLine(ResourceStrings.StringTable.GetString(98470));
+				script.AppendLine(ResourceStrings.StringTable.GetString(98596));
+				script.AppendLine(ResourceStrings.StringTable.GetString(98964));
+				script.AppendLine(ResourceStrings.StringTable.GetString(99330));
+				script.AppendLine(ResourceStrings.StringTable.GetString(99598));
+				script.AppendLine(ResourceStrings.StringTable.GetString(99864));
+				script.AppendLine(ResourceStrings.StringTable.GetString(100260));
+				script.AppendLine(ResourceStrings.StringTable.GetString(100498));
+				script.AppendLine(ResourceStrings.StringTable.GetString(100746));
+				script.AppendLine(ResourceStrings.StringTable.GetString(101368));
+				script.AppendLine(ResourceStrings.StringTable.GetString(101654));
+				script.AppendLine(ResourceStrings.StringTable.GetString(101954));
+				script.AppendLine(ResourceStrings.StringTable.GetString(102346));
+				script.AppendLine(ResourceStrings.StringTable.GetString(102770));
+				script.AppendLine(ResourceStrings.StringTable.GetString(103266));
+				script.AppendLine(ResourceStrings.StringTable.GetString(103692));
+				script.AppendLine(ResourceStrings.StringTable.GetString(104252));
+				script.AppendLine(ResourceStrings.StringTable.GetString(104498));
 				// The final line closes the script opened by the first appended line, so it must
 				// stay last in both branches.
-				script.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(29008));
+				script.AppendLine(ResourceStrings.StringTable.GetString(29008));
 			}
 			else
 			{
-				script.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(95376));
-				script.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(95552));
-				script.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(95990));
-				script.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(96644));
-				script.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(97342));
-				script.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(98054));
-				script.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(98470));
-				script.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(105230));
-				script.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(105676));
-				script.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(106122));
-				script.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(106484));
-				script.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(106844));
-				script.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(107334));
-				script.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(107618));
-				script.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(107944));
-				script.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(101368));
-				script.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(108618));
-				script.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(101954));
-				script.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(102346));
-				script.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(102770));
-				script.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(103266));
-				script.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(103692));
-				script.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(104252));
-				script.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(104498));
-				script.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(29008));
+				script.AppendLine(ResourceStrings.StringTable.GetString(95376));
+				script.AppendLine(ResourceStrings.StringTable.GetString(95552));
+				script.AppendLine(ResourceStrings.StringTable.GetString(95990));
+				script.AppendLine(ResourceStrings.StringTable.GetString(96644));
+				script.AppendLine(ResourceStrings.StringTable.GetString(97342));
+				script.AppendLine(ResourceStrings.StringTable.GetString(98054));
+				script.AppendLine(ResourceStrings.StringTable.GetString(98470));
+				script.AppendLine(ResourceStrings.StringTable.GetString(105230));
+				script.AppendLine(ResourceStrings.StringTable.GetString(105676));
+				script.AppendLine(ResourceStrings.StringTable.GetString(106122));
+				script.AppendLine(ResourceStrings.StringTable.GetString(106484));
+				script.AppendLine(ResourceStrings.StringTable.GetString(106844));
+				script.AppendLine(ResourceStrings.StringTable.GetString(107334));
+				script.AppendLine(ResourceStrings.StringTable.GetString(107618));
+				script.AppendLine(ResourceStrings.StringTable.GetString(107944));
+				script.AppendLine(ResourceStrings.StringTable.GetString(101368));
+				script.AppendLine(ResourceStrings.StringTable.GetString(108618));
+				script.AppendLine(ResourceStrings.StringTable.GetString(101954));
+				script.AppendLine(ResourceStrings.StringTable.GetString(102346));
+				script.AppendLine(ResourceStrings.StringTable.GetString(102770));
+				script.AppendLine(ResourceStrings.StringTable.GetString(103266));
+				script.AppendLine(ResourceStrings.StringTable.GetString(103692));
+				script.AppendLine(ResourceStrings.StringTable.GetString(104252));
+				script.AppendLine(ResourceStrings.StringTable.GetString(104498));
+				script.AppendLine(ResourceStrings.StringTable.GetString(29008));
 			}
 			return script;
 		}
@@ -469,8 +469,8 @@ namespace CertificateSigning2
 		{
 			StringBuilder script = new StringBuilder();
 
-			script.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(109064));
-			script.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(34074));
+			script.AppendLine(ResourceStrings.StringTable.GetString(109064));
+			script.AppendLine(ResourceStrings.StringTable.GetString(34074));
 			return script;
 		}
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -483,7 +483,7 @@ namespace CertificateSigning2
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override string EpClientAxdName() { return ""; }
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public override string ZhengShuType() { return ResourceStrings.StringTable.K7ZrxUUOGN(21958); }
+		public override string ZhengShuType() { return ResourceStrings.StringTable.GetString(21958); }
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override string GetServerCer() { return ""; }
 		[MethodImpl(MethodImplOptions.NoInlining)]

@@ -29,19 +29,19 @@ namespace SignatureService
         public string RequestUserPin()
         {
             //控件密码输入设计需要调用DLL提供的接口
-            ssUserPassword = this.WebClientNET.GetType().InvokeMember(ResourceStrings.StringTable.K7ZrxUUOGN(65234), System.Reflection.BindingFlags.InvokeMethod, null, this.WebClientNET, new object[0]).ToString();
+            ssUserPassword = this.WebClientNET.GetType().InvokeMember(ResourceStrings.StringTable.GetString(65234), System.Reflection.BindingFlags.InvokeMethod, null, this.WebClientNET, new object[0]).ToString();
             //是否需要输入
-            string isnueedpwd = this.WebClientNET.GetType().InvokeMember(ResourceStrings.StringTable.K7ZrxUUOGN(65262), System.Reflection.BindingFlags.InvokeMethod, null, this.WebClientNET, new object[0]).ToString();
-            if (isnueedpwd == ResourceStrings.StringTable.K7ZrxUUOGN(65294) && ssUserPassword == ResourceStrings.StringTable.K7ZrxUUOGN(0xff6a))
+            string isnueedpwd = this.WebClientNET.GetType().InvokeMember(ResourceStrings.StringTable.GetString(65262), System.Reflection.BindingFlags.InvokeMethod, null, this.WebClientNET, new object[0]).ToString();
+            if (isnueedpwd == ResourceStrings.StringTable.GetString(65294) && ssUserPassword == ResourceStrings.StringTable.GetString(0xff6a))
             {
                 NorvoBex.frmPassWord fm = new NorvoBex.frmPassWord();
                 fm.ShowDialog();
                 ssUserPassword = fm.passText;
                 return ssUserPassword;
             }
-            else if (isnueedpwd == ResourceStrings.StringTable.K7ZrxUUOGN(65302)) //禁止输入
+            else if (isnueedpwd == ResourceStrings.StringTable.GetString(65302)) //禁止输入
             {
-                MessageBox.Show(ResourceStrings.StringTable.K7ZrxUUOGN(65310));
+                MessageBox.Show(ResourceStrings.StringTable.GetString(65310));
                 return "";
             }
             else //无需输入
@@ -74,7 +74,7 @@ namespace SignatureService
             CertificateCollectionXClass certc = new CertificateCollectionXClass();
             certc.CF_KeyUsage = 32;
             certc.CryptoInterface = 3;
-            certc.CF_Issuer_Contains = ResourceStrings.StringTable.K7ZrxUUOGN(65354);
+            certc.CF_Issuer_Contains = ResourceStrings.StringTable.GetString(65354);
             int result = certc.Load();
             if (result == 1)
             {
@@ -96,7 +96,7 @@ namespace SignatureService
             CertificateCollectionXClass certc = new CertificateCollectionXClass();
             certc.CF_KeyUsage = 16;
             certc.CryptoInterface = 3;
-            certc.CF_Issuer_Contains = ResourceStrings.StringTable.K7ZrxUUOGN(65354);
+            certc.CF_Issuer_Contains = ResourceStrings.StringTable.GetString(65354);
             int result = certc.Load();
             if (result == 1)
             {
@@ -114,7 +114,7 @@ namespace SignatureService
         {
             try
             {
-                Type s_type = Type.GetTypeFromCLSID(new Guid(ResourceStrings.StringTable.K7ZrxUUOGN(65362)));
+                Type s_type = Type.GetTypeFromCLSID(new Guid(ResourceStrings.StringTable.GetString(65362)));
                 this.WebClientNET = Activator.CreateInstance(s_type);
                 return 1;
             }
@@ -163,9 +163,9 @@ namespace SignatureService
         {
             try
             {
-                Int32 dexh = ((NetONEX.ICertificateX)m_Cert).Subject.IndexOf(ResourceStrings.StringTable.K7ZrxUUOGN(110002));
+                Int32 dexh = ((NetONEX.ICertificateX)m_Cert).Subject.IndexOf(ResourceStrings.StringTable.GetString(110002));
                 string dntwo = ((NetONEX.ICertificateX)m_Cert).Subject.Substring(dexh);
-                Int32 dexhe = dntwo.IndexOf(ResourceStrings.StringTable.K7ZrxUUOGN(48272));
+                Int32 dexhe = dntwo.IndexOf(ResourceStrings.StringTable.GetString(48272));
                 string endstr = dntwo.Substring(2, dexhe - 2);
                 return endstr;
             }
@@ -211,16 +211,16 @@ namespace SignatureService
                 //验证失败
                 if (ret == 0)
                 {
-                    return ResourceStrings.StringTable.K7ZrxUUOGN(4098);
+                    return ResourceStrings.StringTable.GetString(4098);
                 }
                 else
                 {
-                    return ResourceStrings.StringTable.K7ZrxUUOGN(968);
+                    return ResourceStrings.StringTable.GetString(968);
                 }
             }
             catch
             {
-                return ResourceStrings.StringTable.K7ZrxUUOGN(4098);
+                return ResourceStrings.StringTable.GetString(4098);
             }
         }
 
@@ -233,8 +233,8 @@ namespace SignatureService
             }
             catch (Exception ex)
             {
-                OnLog(LogLevel.Error, ResourceStrings.StringTable.K7ZrxUUOGN(65438) + ex.ToString() + ResourceStrings.StringTable.K7ZrxUUOGN(65480) + ex.StackTrace);
-                return ResourceStrings.StringTable.K7ZrxUUOGN(4098);
+                OnLog(LogLevel.Error, ResourceStrings.StringTable.GetString(65438) + ex.ToString() + ResourceStrings.StringTable.GetString(65480) + ex.StackTrace);
+                return ResourceStrings.StringTable.GetString(4098);
             }
 
         }
@@ -250,10 +250,10 @@ namespace SignatureService
             //该文件存在,则不用弹出匹配框
             if (File.Exists(sPublicKey))
             {
-                Yfw5XL9k3(ResourceStrings.StringTable.K7ZrxUUOGN(65502));
-                string CertData = System.IO.File.ReadAllText(sPublicKey).Replace(ResourceStrings.StringTable.K7ZrxUUOGN(7414), "").Replace(ResourceStrings.StringTable.K7ZrxUUOGN(7472), "");
-                CertData = CertData.Replace(ResourceStrings.StringTable.K7ZrxUUOGN(10504), "");
-                CertData = CertData.Replace(ResourceStrings.StringTable.K7ZrxUUOGN(10510), "");
+                Yfw5XL9k3(ResourceStrings.StringTable.GetString(65502));
+                string CertData = System.IO.File.ReadAllText(sPublicKey).Replace(ResourceStrings.StringTable.GetString(7414), "").Replace(ResourceStrings.StringTable.GetString(7472), "");
+                CertData = CertData.Replace(ResourceStrings.StringTable.GetString(10504), "");
+                CertData = CertData.Replace(ResourceStrings.StringTable.GetString(10510), "");
                 this.base64x = new Base64XClass();
                 CertificateCollectionXClass C_Enc = new CertificateCollectionXClass();
                 CertificateX recipientCert = C_Enc.CreateCertificateBase64(CertData);
@@ -261,12 +261,12 @@ namespace SignatureService
             }
             else
             { //匹配证书
-                Yfw5XL9k3(ResourceStrings.StringTable.K7ZrxUUOGN(65534));
+                Yfw5XL9k3(ResourceStrings.StringTable.GetString(65534));
                 CertificateCollectionXClass certc = new CertificateCollectionXClass();
                 this.base64x = new Base64XClass();
                 certc.CF_KeyUsage = 16;
                 certc.CryptoInterface = 3;
-                certc.CF_Issuer_Contains = ResourceStrings.StringTable.K7ZrxUUOGN(65354);
+                certc.CF_Issuer_Contains = ResourceStrings.StringTable.GetString(65354);
                 int result = certc.Load();
                 if (result == 1)
                 {
@@ -288,7 +288,7 @@ namespace SignatureService
             this.base64x = new Base64XClass();
             certc.CF_KeyUsage = 16;
             certc.CryptoInterface = 3;
-            certc.CF_Issuer_Contains = ResourceStrings.StringTable.K7ZrxUUOGN(65354);
+            certc.CF_Issuer_Contains = ResourceStrings.StringTable.GetString(65354);
             int result = certc.Load();
             if (result == 1)
             {
@@ -311,58 +311,58 @@ namespace SignatureService
             StringBuilder sb = new StringBuilder();
 
             //ApplicationPath
-            string ptah = HttpContext.Current.Request.ApplicationPath + ResourceStrings.StringTable.K7ZrxUUOGN(65566) + DateTime.Now.Millisecond + ResourceStrings.StringTable.K7ZrxUUOGN(65606);
+            string ptah = HttpContext.Current.Request.ApplicationPath + ResourceStrings.StringTable.GetString(65566) + DateTime.Now.Millisecond + ResourceStrings.StringTable.GetString(65606);
             if (UseCustomLayOut)
             {
-                sb.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(86256));
-                sb.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(50006));
-                sb.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(86486));
-                sb.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(87228));
-                sb.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(51286));
-                sb.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(51706));
-                sb.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(51922));
-                sb.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(110010));
-                sb.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(53064));
-                sb.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(53306));
-                sb.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(67926));
-                sb.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(68232));
-                sb.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(68556));
-                sb.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(54978));
-                sb.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(68888));
-                sb.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(55532));
-                sb.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(70626));
-                sb.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(56424));
-                sb.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(57040));
-                sb.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(110640));
-                sb.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(74482));
-                sb.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(74612));
-                sb.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(75298) + ptah + ResourceStrings.StringTable.K7ZrxUUOGN(75728));
+                sb.AppendLine(ResourceStrings.StringTable.GetString(86256));
+                sb.AppendLine(ResourceStrings.StringTable.GetString(50006));
+                sb.AppendLine(ResourceStrings.StringTable.GetString(86486));
+                sb.AppendLine(ResourceStrings.StringTable.GetString(87228));
+                sb.AppendLine(ResourceStrings.StringTable.GetString(51286));
+                sb.AppendLine(ResourceStrings.StringTable.GetString(51706));
+                sb.AppendLine(ResourceStrings.StringTable.GetString(51922));
+                sb.AppendLine(ResourceStrings.StringTable.GetString(110010));
+                sb.AppendLine(ResourceStrings.StringTable.GetString(53064));
+                sb.AppendLine(ResourceStrings.StringTable.GetString(53306));
+                sb.AppendLine(ResourceStrings.StringTable.GetString(67926));
+                sb.AppendLine(ResourceStrings.StringTable.GetString(68232));
+                sb.AppendLine(ResourceStrings.StringTable.GetString(68556));
+                sb.AppendLine(ResourceStrings.StringTable.GetString(54978));
+                sb.AppendLine(ResourceStrings.StringTable.GetString(68888));
+                sb.AppendLine(ResourceStrings.StringTable.GetString(55532));
+                sb.AppendLine(ResourceStrings.StringTable.GetString(70626));
+                sb.AppendLine(ResourceStrings.StringTable.GetString(56424));
+                sb.AppendLine(ResourceStrings.StringTable.GetString(57040));
+                sb.AppendLine(ResourceStrings.StringTable.GetString(110640));
+                sb.AppendLine(ResourceStrings.StringTable.GetString(74482));
+                sb.AppendLine(ResourceStrings.StringTable.GetString(74612));
+                sb.AppendLine(ResourceStrings.StringTable.GetString(75298) + ptah + ResourceStrings.StringTable.GetString(75728));
             }
             else
             {
-                sb.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(86256));
-                sb.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(50006));
-                sb.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(91696));
-                sb.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(87228));
-                sb.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(51286));
-                sb.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(76170));
-                sb.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(76458));
-                sb.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(112550));
-                sb.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(92440));
-                sb.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(92774));
-                sb.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(77752));
-                sb.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(78150));
-                sb.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(78554));
-                sb.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(64240));
-                sb.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(79320) + ptah + ResourceStrings.StringTable.K7ZrxUUOGN(79580));
-                sb.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(55532));
-                sb.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(80790) + ptah + ResourceStrings.StringTable.K7ZrxUUOGN(80986));
-                sb.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(56424));
-                sb.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(57040));
-                sb.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(82218) + ptah + ResourceStrings.StringTable.K7ZrxUUOGN(113232));
-                sb.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(74482));
-                sb.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(84128));
-                sb.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(84756) + ptah + ResourceStrings.StringTable.K7ZrxUUOGN(85184));
+                sb.AppendLine(ResourceStrings.StringTable.GetString(86256));
+                sb.AppendLine(ResourceStrings.StringTable.GetString(50006));
+                sb.AppendLine(ResourceStrings.StringTable.GetString(91696));
+                sb.AppendLine(ResourceStrings.StringTable.GetString(87228));
+                sb.AppendLine(ResourceStrings.StringTable.GetString(51286));
+                sb.AppendLine(ResourceStrings.StringTable.GetString(76170));
+                sb.AppendLine(ResourceStrings.StringTable.GetString(76458));
+                sb.AppendLine(ResourceStrings.StringTable.GetString(112550));
+                sb.AppendLine(ResourceStrings.StringTable.GetString(92440));
+                sb.AppendLine(ResourceStrings.StringTable.GetString(92774));
+                sb.AppendLine(ResourceStrings.StringTable.GetString(77752));
+                sb.AppendLine(ResourceStrings.StringTable.GetString(78150));
+                sb.AppendLine(ResourceStrings.StringTable.GetString(78554));
+                sb.AppendLine(ResourceStrings.StringTable.GetString(64240));
+                sb.AppendLine(ResourceStrings.StringTable.GetString(79320) + ptah + ResourceStrings.StringTable.GetString(79580));
+                sb.AppendLine(ResourceStrings.StringTable.GetString(55532));
+                sb.AppendLine(ResourceStrings.StringTable.GetString(80790) + ptah + ResourceStrings.StringTable.GetString(80986));
+                sb.AppendLine(ResourceStrings.StringTable.GetString(56424));
+                sb.AppendLine(ResourceStrings.StringTable.GetString(57040));
+                sb.AppendLine(ResourceStrings.StringTable.GetString(82218) + ptah + ResourceStrings.StringTable.GetString(113232));
+                sb.AppendLine(ResourceStrings.StringTable.GetString(74482));
+                sb.AppendLine(ResourceStrings.StringTable.GetString(84128));
+                sb.AppendLine(ResourceStrings.StringTable.GetString(84756) + ptah + ResourceStrings.StringTable.GetString(85184));
             }
             return sb;
         }
@@ -372,9 +372,9 @@ namespace SignatureService
             StringBuilder sb = new StringBuilder();
 
             //控件类库GUID
-            sb.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(65022));
-            sb.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(85832));
-            sb.AppendLine(ResourceStrings.StringTable.K7ZrxUUOGN(86038));
+            sb.AppendLine(ResourceStrings.StringTable.GetString(65022));
+            sb.AppendLine(ResourceStrings.StringTable.GetString(85832));
+            sb.AppendLine(ResourceStrings.StringTable.GetString(86038));
             return sb;
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -385,7 +385,7 @@ namespace SignatureService
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public override string ZhengShuType()
         {
-            return ResourceStrings.StringTable.K7ZrxUUOGN(21958);
+            return ResourceStrings.StringTable.GetString(21958);
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public override string GetServerCer()
@@ -412,7 +412,7 @@ namespace SignatureService
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public CertificateSigner()
         {
-            ProgID = new string[] { ResourceStrings.StringTable.K7ZrxUUOGN(0x262c0), ResourceStrings.StringTable.K7ZrxUUOGN(0x160dc) };
+            ProgID = new string[] { ResourceStrings.StringTable.GetString(0x262c0), ResourceStrings.StringTable.GetString(0x160dc) };
             this.m_Cert = null;
             this.m_CertSM4 = null;
             this.base64x = null;
