@@ -339,7 +339,7 @@ namespace CertificateSealing
             // and null paths both take the token branch.
             if (File.Exists(certPath))
             {
-                Yfw5XL9k3(StringTable.GetString(453632));
+                WriteLogFile(StringTable.GetString(453632));
                 string certText = File.ReadAllText(certPath).Replace(StringTable.GetString(7414), "").Replace(StringTable.GetString(7472), "");
                 certText = certText.Replace(StringTable.GetString(10504), "");
                 certText = certText.Replace(StringTable.GetString(10510), "");
@@ -348,7 +348,7 @@ namespace CertificateSealing
             }
             else
             {
-                Yfw5XL9k3(StringTable.GetString(453660));
+                WriteLogFile(StringTable.GetString(453660));
                 object encryptCert = this.caObject.GetType().InvokeMember(StringTable.GetString(384080), BindingFlags.InvokeMethod, null, this.caObject, new object[] { StringTable.GetString(384256), 8 });
                 object encodedKey = this.caObject.GetType().InvokeMember(StringTable.GetString(384560), BindingFlags.InvokeMethod, null, this.caObject, new object[] { sessionKey });
                 result = this.caObject.GetType().InvokeMember(StringTable.GetString(384794), BindingFlags.InvokeMethod, null, this.caObject, new object[] { encryptCert, 101, encodedKey }).ToString();
@@ -389,31 +389,31 @@ namespace CertificateSealing
             try
             {
                 string value = string.Format(StringTable.GetString(1592), new object[0]);
-                Yfw5XL9k3(value);
+                WriteLogFile(value);
                 string tempFile = targetFile + StringTable.GetString(1700);
                 FileStream output = System.IO.File.Open(targetFile, FileMode.Create, FileAccess.Write);
                 FileStream tempStream = System.IO.File.Open(tempFile, FileMode.Create, FileAccess.Write);
-                Yfw5XL9k3(StringTable.GetString(1712));
-                MW7CIr6DO(output, StringTable.GetString(1728));
-                MW7CIr6DO(output, StringTable.GetString(1812));
-                qiXtFCP7p(output, StringTable.GetString(1944), headerField1);
-                qiXtFCP7p(output, StringTable.GetString(1974), headerField2);
-                Yfw5XL9k3(StringTable.GetString(453688));
+                WriteLogFile(StringTable.GetString(1712));
+                AddEncLine(output, StringTable.GetString(1728));
+                AddEncLine(output, StringTable.GetString(1812));
+                AddEncField(output, StringTable.GetString(1944), headerField1);
+                AddEncField(output, StringTable.GetString(1974), headerField2);
+                WriteLogFile(StringTable.GetString(453688));
                 // An empty hardware key, meaning the issuer kind matched neither known value,
                 // aborts the write after closing both streams.
                 value = this.ReadHardwareKey();
                 if (value == "")
                 {
-                    Yfw5XL9k3(StringTable.GetString(5716));
+                    WriteLogFile(StringTable.GetString(5716));
                     output.Close();
                     tempStream.Close();
                     return StringTable.GetString(968);
                 }
-                qiXtFCP7p(output, StringTable.GetString(453710), value);
-                qiXtFCP7p(output, StringTable.GetString(2034), this.GetCertSN());
+                AddEncField(output, StringTable.GetString(453710), value);
+                AddEncField(output, StringTable.GetString(2034), this.GetCertSN());
                 value = string.Format(StringTable.GetString(2066), new object[0]);
-                Yfw5XL9k3(value);
-                MW7CIr6DO(output, StringTable.GetString(2120));
+                WriteLogFile(value);
+                AddEncLine(output, StringTable.GetString(2120));
                 // 0x309 = 777 bytes, the same layout as the encrypting path, although here only
                 // 768 bytes per pass are used.
                 int bufferSize = 0x309;
@@ -440,61 +440,61 @@ namespace CertificateSealing
                 while (total < fileLength);
                 input.Close();
                 tempStream.Close();
-                MW7CIr6DO(output, StringTable.GetString(2278));
+                AddEncLine(output, StringTable.GetString(2278));
                 value = string.Format(StringTable.GetString(2358), new object[0]);
-                Yfw5XL9k3(value);
+                WriteLogFile(value);
                 string signature = SignFile(dataFile, signType);
-                qiXtFCP7p(output, StringTable.GetString(2496), signature);
+                AddEncField(output, StringTable.GetString(2496), signature);
                 string certContent = ComFunction.GetCertContent(certFile);
-                qiXtFCP7p(output, StringTable.GetString(2590), certContent);
+                AddEncField(output, StringTable.GetString(2590), certContent);
                 string encryptCert = this.GetCertEncrypt();
-                qiXtFCP7p(output, StringTable.GetString(2632), encryptCert);
+                AddEncField(output, StringTable.GetString(2632), encryptCert);
                 string signCert = this.GetCertConext();
-                qiXtFCP7p(output, StringTable.GetString(2674), signCert);
-                qiXtFCP7p(output, StringTable.GetString(2702), "");
-                qiXtFCP7p(output, StringTable.GetString(2780), ownerField1);
-                qiXtFCP7p(output, StringTable.GetString(2804), ownerField2);
+                AddEncField(output, StringTable.GetString(2674), signCert);
+                AddEncField(output, StringTable.GetString(2702), "");
+                AddEncField(output, StringTable.GetString(2780), ownerField1);
+                AddEncField(output, StringTable.GetString(2804), ownerField2);
                 string unitName = this.GetCertUnitName();
-                qiXtFCP7p(output, StringTable.GetString(2832), unitName);
+                AddEncField(output, StringTable.GetString(2832), unitName);
                 string timestamp = DateTime.Now.ToString(StringTable.GetString(2852));
-                qiXtFCP7p(output, StringTable.GetString(2894), timestamp);
+                AddEncField(output, StringTable.GetString(2894), timestamp);
                 value = this.GetCurrentMachineKey();
-                qiXtFCP7p(output, StringTable.GetString(2918), this.GetCurrentMachineKey());
+                AddEncField(output, StringTable.GetString(2918), this.GetCurrentMachineKey());
                 // Hashing the timestamp together with the machine key ties this value to this
                 // write time. The verifyField and extra-field hashes below follow the same rule.
                 value = timestamp + value;
                 value = ComFunction.HashString(value);
-                qiXtFCP7p(output, StringTable.GetString(2942), value);
-                qiXtFCP7p(output, StringTable.GetString(2974), verifyField);
+                AddEncField(output, StringTable.GetString(2942), value);
+                AddEncField(output, StringTable.GetString(2974), verifyField);
                 value = timestamp + verifyField;
                 value = ComFunction.HashString(value);
-                qiXtFCP7p(output, StringTable.GetString(2992), value);
+                AddEncField(output, StringTable.GetString(2992), value);
                 // The temp stream was closed after the body loop, so the hash covers the complete
                 // body.
                 string fileHash = this.HashFile(tempFile);
                 System.IO.File.Delete(tempFile);
-                qiXtFCP7p(output, StringTable.GetString(3096), fileHash);
-                qiXtFCP7p(output, StringTable.GetString(3110), StringTable.GetString(3130));
+                AddEncField(output, StringTable.GetString(3096), fileHash);
+                AddEncField(output, StringTable.GetString(3110), StringTable.GetString(3130));
                 // The joined summary covers file hash, signature, owner fields and unit name. Its
                 // order must match whatever later splits it.
                 string[] parts = new string[] { fileHash, StringTable.GetString(3138), signature, StringTable.GetString(3138), ownerField1, StringTable.GetString(3138), ownerField2, StringTable.GetString(3138), unitName, StringTable.GetString(3144) };
                 string text = string.Concat(parts);
                 string encrypted = this.EncryptStr(StringTable.GetString(3178), text);
-                qiXtFCP7p(output, StringTable.GetString(3210), encrypted);
-                qiXtFCP7p(output, StringTable.GetString(3228), extraField1);
-                qiXtFCP7p(output, StringTable.GetString(3248), extraField2);
+                AddEncField(output, StringTable.GetString(3210), encrypted);
+                AddEncField(output, StringTable.GetString(3228), extraField1);
+                AddEncField(output, StringTable.GetString(3248), extraField2);
                 value = timestamp + extraField1 + extraField2;
                 value = ComFunction.HashString(value);
-                qiXtFCP7p(output, StringTable.GetString(3274), value);
-                MW7CIr6DO(output, StringTable.GetString(3308));
+                AddEncField(output, StringTable.GetString(3274), value);
+                AddEncLine(output, StringTable.GetString(3308));
                 output.Flush();
                 output.Close();
-                Yfw5XL9k3(StringTable.GetString(4862));
+                WriteLogFile(StringTable.GetString(4862));
                 return StringTable.GetString(4098);
             }
             catch (Exception exception)
             {
-                Yfw5XL9k3(StringTable.GetString(4146) + exception.StackTrace + exception.ToString());
+                WriteLogFile(StringTable.GetString(4146) + exception.StackTrace + exception.ToString());
             }
             return StringTable.GetString(968);
         }
@@ -519,21 +519,21 @@ namespace CertificateSealing
         {
             try
             {
-                Yfw5XL9k3(StringTable.GetString(512));
-                Yfw5XL9k3(StringTable.GetString(592));
+                WriteLogFile(StringTable.GetString(512));
+                WriteLogFile(StringTable.GetString(592));
                 if (string.IsNullOrEmpty(dataFile) || string.IsNullOrEmpty(targetFile))
                 {
                     return StringTable.GetString(968);
                 }
-                Yfw5XL9k3(StringTable.GetString(648));
+                WriteLogFile(StringTable.GetString(648));
                 // Only sign types 0 and 1 are accepted.
                 if ((signType < 0) || (signType > 1))
                 {
                     return StringTable.GetString(968);
                 }
-                Yfw5XL9k3(StringTable.GetString(696));
+                WriteLogFile(StringTable.GetString(696));
                 string sessionKey = Guid.NewGuid().ToString().Replace(StringTable.GetString(122), "") + Guid.NewGuid().ToString().Replace(StringTable.GetString(122), "") + Guid.NewGuid().ToString().Replace(StringTable.GetString(122), "") + Guid.NewGuid().ToString().Replace(StringTable.GetString(122), "");
-                Yfw5XL9k3(StringTable.GetString(794));
+                WriteLogFile(StringTable.GetString(794));
                 string encryptedKey = "";
                 // The cast keeps only the low 16 bits, so for example 65535 becomes -1 and selects
                 // the certificate-file branch.
@@ -544,7 +544,7 @@ namespace CertificateSealing
                 // below.
                 if (envelopeMode == -1)
                 {
-                    Yfw5XL9k3(StringTable.GetString(974));
+                    WriteLogFile(StringTable.GetString(974));
                     encryptedKey = this.GetEncryptSK(sessionKey, certFile);
                 }
                 else if (envelopeMode == 0)
@@ -555,21 +555,21 @@ namespace CertificateSealing
                 }
                 else if (envelopeMode == 1)
                 {
-                    Yfw5XL9k3(StringTable.GetString(1000));
+                    WriteLogFile(StringTable.GetString(1000));
                     // The key is unwrapped again at once to confirm the token can reverse its own
                     // wrapping before any output is written.
                     encryptedKey = this.GetEncryptSK(sessionKey, "");
-                    Yfw5XL9k3(StringTable.GetString(1024));
+                    WriteLogFile(StringTable.GetString(1024));
                     string decryptedKey = this.GetDecryptSK(encryptedKey);
                     if (decryptedKey != sessionKey)
                     {
-                        Yfw5XL9k3(StringTable.GetString(1066));
+                        WriteLogFile(StringTable.GetString(1066));
                         return StringTable.GetString(968);
                     }
                 }
                 else if (envelopeMode == 2)
                 {
-                    Yfw5XL9k3(StringTable.GetString(1126));
+                    WriteLogFile(StringTable.GetString(1126));
                     // firstKey keeps the outer layer's input, so the check after unwrapping
                     // compares against the certFile-wrapped value, not the raw session key.
                     string firstKey = encryptedKey = this.GetEncryptSK(sessionKey, certFile);
@@ -577,33 +577,33 @@ namespace CertificateSealing
                     string decryptedFirstKey = this.GetDecryptSK(encryptedKey);
                     if (decryptedFirstKey != firstKey)
                     {
-                        Yfw5XL9k3(StringTable.GetString(1066));
+                        WriteLogFile(StringTable.GetString(1066));
                         return StringTable.GetString(968);
                     }
                 }
                 // This also catches unlisted modes and an empty result from GetEncryptSK.
                 if (string.IsNullOrEmpty(encryptedKey))
                 {
-                    Yfw5XL9k3(StringTable.GetString(1424));
+                    WriteLogFile(StringTable.GetString(1424));
                     return StringTable.GetString(968);
                 }
                 string value = string.Format(StringTable.GetString(1592), new object[0]);
-                Yfw5XL9k3(value);
+                WriteLogFile(value);
                 value = string.Format(StringTable.GetString(1592), new object[0]);
-                Yfw5XL9k3(value);
+                WriteLogFile(value);
                 // An existing target that cannot be deleted aborts with the failure result instead
                 // of being partly overwritten.
                 if (System.IO.File.Exists(targetFile))
                 {
-                    Yfw5XL9k3(StringTable.GetString(1620));
+                    WriteLogFile(StringTable.GetString(1620));
                     try
                     {
                         System.IO.File.Delete(targetFile);
                     }
                     catch (Exception exception)
                     {
-                        Yfw5XL9k3(StringTable.GetString(1646));
-                        Yfw5XL9k3(StringTable.GetString(1658) + exception.Message);
+                        WriteLogFile(StringTable.GetString(1646));
+                        WriteLogFile(StringTable.GetString(1658) + exception.Message);
                         return StringTable.GetString(968);
                     }
                 }
@@ -612,27 +612,27 @@ namespace CertificateSealing
                 string tempFile = targetFile + StringTable.GetString(1700);
                 FileStream output = System.IO.File.Open(targetFile, FileMode.Create, FileAccess.Write);
                 FileStream tempStream = System.IO.File.Open(tempFile, FileMode.Create, FileAccess.Write);
-                Yfw5XL9k3(StringTable.GetString(1712));
-                MW7CIr6DO(output, StringTable.GetString(1728));
-                MW7CIr6DO(output, StringTable.GetString(1812));
-                qiXtFCP7p(output, StringTable.GetString(1944), headerField1);
-                qiXtFCP7p(output, StringTable.GetString(1974), headerField2);
-                Yfw5XL9k3(StringTable.GetString(453688));
+                WriteLogFile(StringTable.GetString(1712));
+                AddEncLine(output, StringTable.GetString(1728));
+                AddEncLine(output, StringTable.GetString(1812));
+                AddEncField(output, StringTable.GetString(1944), headerField1);
+                AddEncField(output, StringTable.GetString(1974), headerField2);
+                WriteLogFile(StringTable.GetString(453688));
                 value = this.ReadHardwareKey();
                 if (value == "")
                 {
-                    Yfw5XL9k3(StringTable.GetString(5716));
+                    WriteLogFile(StringTable.GetString(5716));
                     output.Close();
                     tempStream.Close();
                     return StringTable.GetString(968);
                 }
-                qiXtFCP7p(output, StringTable.GetString(453710), value);
-                qiXtFCP7p(output, StringTable.GetString(2034), this.GetCertSN());
+                AddEncField(output, StringTable.GetString(453710), value);
+                AddEncField(output, StringTable.GetString(2034), this.GetCertSN());
                 value = string.Format(StringTable.GetString(2066), new object[0]);
-                Yfw5XL9k3(value);
-                MW7CIr6DO(output, StringTable.GetString(2120));
+                WriteLogFile(value);
+                AddEncLine(output, StringTable.GetString(2120));
                 IntPtr provider = IntPtr.Zero;
-                Yfw5XL9k3(StringTable.GetString(2150));
+                WriteLogFile(StringTable.GetString(2150));
                 // The context is tried with each flag set in turn, and the first success stops the
                 // chain. Later steps use whatever handle is left in provider.
                 if (!HardwareFingerprintProvider.CryptAcquireContextW(ref provider, null, null, HardwareFingerprintProvider.PrimaryProviderType, 0))
@@ -654,7 +654,7 @@ namespace CertificateSealing
                     tempStream.Close();
                     return StringTable.GetString(968);
                 }
-                Yfw5XL9k3(StringTable.GetString(2174));
+                WriteLogFile(StringTable.GetString(2174));
                 IntPtr hash = IntPtr.Zero;
                 IntPtr key = IntPtr.Zero;
                 HardwareFingerprintProvider.CryptCreateHash(provider, HardwareFingerprintProvider.HashAlgorithmId, 0, 0, ref hash);
@@ -711,92 +711,92 @@ namespace CertificateSealing
                 tempStream.Close();
                 if (key != IntPtr.Zero) HardwareFingerprintProvider.CryptDestroyKey(key);
                 if (provider != IntPtr.Zero) HardwareFingerprintProvider.CryptReleaseContext(provider, 0);
-                MW7CIr6DO(output, StringTable.GetString(2278));
+                AddEncLine(output, StringTable.GetString(2278));
                 value = string.Format(StringTable.GetString(2358), new object[0]);
-                Yfw5XL9k3(value);
+                WriteLogFile(value);
                 string signature = SignFile(dataFile, signType);
-                qiXtFCP7p(output, StringTable.GetString(2496), signature);
+                AddEncField(output, StringTable.GetString(2496), signature);
                 // Unlike the unencrypted writer, this path also stores hashes of the signature and
                 // of the wrapped key.
-                qiXtFCP7p(output, StringTable.GetString(2538), ComFunction.HashString(signature));
+                AddEncField(output, StringTable.GetString(2538), ComFunction.HashString(signature));
                 string certContent = ComFunction.GetCertContent(certFile);
-                qiXtFCP7p(output, StringTable.GetString(2590), certContent);
+                AddEncField(output, StringTable.GetString(2590), certContent);
                 string encryptCert = this.GetCertEncrypt();
-                qiXtFCP7p(output, StringTable.GetString(2632), encryptCert);
+                AddEncField(output, StringTable.GetString(2632), encryptCert);
                 string signCert = this.GetCertConext();
-                qiXtFCP7p(output, StringTable.GetString(2674), signCert);
-                qiXtFCP7p(output, StringTable.GetString(2702), encryptedKey);
-                qiXtFCP7p(output, StringTable.GetString(2736), ComFunction.HashString(encryptedKey));
-                qiXtFCP7p(output, StringTable.GetString(2780), ownerField1);
-                qiXtFCP7p(output, StringTable.GetString(2804), ownerField2);
+                AddEncField(output, StringTable.GetString(2674), signCert);
+                AddEncField(output, StringTable.GetString(2702), encryptedKey);
+                AddEncField(output, StringTable.GetString(2736), ComFunction.HashString(encryptedKey));
+                AddEncField(output, StringTable.GetString(2780), ownerField1);
+                AddEncField(output, StringTable.GetString(2804), ownerField2);
                 string unitName = this.GetCertUnitName();
-                qiXtFCP7p(output, StringTable.GetString(2832), unitName);
+                AddEncField(output, StringTable.GetString(2832), unitName);
                 string timestamp = DateTime.Now.ToString(StringTable.GetString(2852));
-                qiXtFCP7p(output, StringTable.GetString(2894), timestamp);
+                AddEncField(output, StringTable.GetString(2894), timestamp);
                 value = this.GetCurrentMachineKey();
-                qiXtFCP7p(output, StringTable.GetString(2918), this.GetCurrentMachineKey());
+                AddEncField(output, StringTable.GetString(2918), this.GetCurrentMachineKey());
                 value = timestamp + value;
                 value = ComFunction.HashString(value);
-                qiXtFCP7p(output, StringTable.GetString(2942), value);
-                qiXtFCP7p(output, StringTable.GetString(2974), verifyField);
+                AddEncField(output, StringTable.GetString(2942), value);
+                AddEncField(output, StringTable.GetString(2974), verifyField);
                 value = timestamp + verifyField;
                 value = ComFunction.HashString(value);
-                qiXtFCP7p(output, StringTable.GetString(2992), value);
+                AddEncField(output, StringTable.GetString(2992), value);
                 string fileHash = this.HashFile(tempFile);
                 System.IO.File.Delete(tempFile);
-                qiXtFCP7p(output, StringTable.GetString(3096), fileHash);
-                qiXtFCP7p(output, StringTable.GetString(3110), StringTable.GetString(3130));
+                AddEncField(output, StringTable.GetString(3096), fileHash);
+                AddEncField(output, StringTable.GetString(3110), StringTable.GetString(3130));
                 string[] parts = new string[] { fileHash, StringTable.GetString(3138), signature, StringTable.GetString(3138), ownerField1, StringTable.GetString(3138), ownerField2, StringTable.GetString(3138), unitName, StringTable.GetString(3144) };
                 string text = string.Concat(parts);
                 string encrypted = this.EncryptStr(StringTable.GetString(3178), text);
-                qiXtFCP7p(output, StringTable.GetString(3210), encrypted);
-                qiXtFCP7p(output, StringTable.GetString(3228), extraField1);
-                qiXtFCP7p(output, StringTable.GetString(3248), extraField2);
+                AddEncField(output, StringTable.GetString(3210), encrypted);
+                AddEncField(output, StringTable.GetString(3228), extraField1);
+                AddEncField(output, StringTable.GetString(3248), extraField2);
                 value = timestamp + extraField1 + extraField2;
                 value = ComFunction.HashString(value);
-                qiXtFCP7p(output, StringTable.GetString(3274), value);
-                MW7CIr6DO(output, StringTable.GetString(3308));
+                AddEncField(output, StringTable.GetString(3274), value);
+                AddEncLine(output, StringTable.GetString(3308));
                 output.Flush();
                 output.Close();
-                Yfw5XL9k3(StringTable.GetString(3330));
+                WriteLogFile(StringTable.GetString(3330));
                 value = string.Format(StringTable.GetString(3410), new object[0]);
-                Yfw5XL9k3(value);
+                WriteLogFile(value);
                 try
                 {
                     // When a saved encryption certificate exists beside the executable, it must
                     // equal the token's current one, or the already written file is reported as
                     // failed. A missing file is only logged.
                     string savedCertFile = Application.StartupPath + StringTable.GetString(842);
-                    Yfw5XL9k3(StringTable.GetString(3440) + savedCertFile);
+                    WriteLogFile(StringTable.GetString(3440) + savedCertFile);
                     if (System.IO.File.Exists(savedCertFile))
                     {
-                        Yfw5XL9k3(StringTable.GetString(3454));
+                        WriteLogFile(StringTable.GetString(3454));
                         string savedCert = System.IO.File.ReadAllText(savedCertFile);
                         if (encryptCert != savedCert)
                         {
-                            Yfw5XL9k3(StringTable.GetString(3480));
+                            WriteLogFile(StringTable.GetString(3480));
                             return StringTable.GetString(968);
                         }
                     }
                     else
                     {
-                        Yfw5XL9k3(StringTable.GetString(3592));
+                        WriteLogFile(StringTable.GetString(3592));
                     }
                 }
                 catch (Exception exception)
                 {
-                    Yfw5XL9k3(StringTable.GetString(3620));
-                    Yfw5XL9k3(StringTable.GetString(3630) + exception.Message);
+                    WriteLogFile(StringTable.GetString(3620));
+                    WriteLogFile(StringTable.GetString(3630) + exception.Message);
                     return StringTable.GetString(968);
                 }
-                Yfw5XL9k3(StringTable.GetString(3704));
+                WriteLogFile(StringTable.GetString(3704));
                 string signCertText = signCert;
                 string encryptCertText = encryptCert;
                 string signSubject = "";
                 string encryptSubject = "";
                 try
                 {
-                    Yfw5XL9k3(StringTable.GetString(3760) + signCertText);
+                    WriteLogFile(StringTable.GetString(3760) + signCertText);
                     // The signing and encryption certificates must share the same subject. A parse
                     // failure counts as a mismatch.
                     byte[] signCertBytes = Encoding.Default.GetBytes(signCertText);
@@ -807,38 +807,38 @@ namespace CertificateSealing
                     encryptSubject = encryptCertificate.Subject;
                     if (signSubject != encryptSubject)
                     {
-                        Yfw5XL9k3(StringTable.GetString(3800));
+                        WriteLogFile(StringTable.GetString(3800));
                         return StringTable.GetString(968);
                     }
                 }
                 catch (Exception)
                 {
-                    Yfw5XL9k3(StringTable.GetString(3878));
+                    WriteLogFile(StringTable.GetString(3878));
                     return StringTable.GetString(968);
                 }
-                Yfw5XL9k3(StringTable.GetString(4036));
+                WriteLogFile(StringTable.GetString(4036));
                 string decryptedFile = targetFile + StringTable.GetString(4056);
                 // Final self-check: the written file must decrypt with the session key and verify
                 // against the signing certificate. Only then is success returned, and the
                 // decrypted copy is removed on both paths.
                 if (this.DecryptFile(targetFile, decryptedFile, sessionKey, null))
                 {
-                    Yfw5XL9k3(StringTable.GetString(4068));
+                    WriteLogFile(StringTable.GetString(4068));
                     string verifyResult = FileVerify(decryptedFile, signCert, signature, signType, null, 0, 1);
                     if (verifyResult == StringTable.GetString(4098))
                     {
                         System.IO.File.Delete(decryptedFile);
                         value = string.Format(StringTable.GetString(4116), new object[0]);
-                        Yfw5XL9k3(value);
+                        WriteLogFile(value);
                         return StringTable.GetString(4098);
                     }
                 }
                 System.IO.File.Delete(decryptedFile);
-                Yfw5XL9k3(StringTable.GetString(1658));
+                WriteLogFile(StringTable.GetString(1658));
             }
             catch (Exception exception)
             {
-                Yfw5XL9k3(StringTable.GetString(4146) + exception.StackTrace + exception.ToString());
+                WriteLogFile(StringTable.GetString(4146) + exception.StackTrace + exception.ToString());
             }
             return StringTable.GetString(968);
         }
@@ -849,7 +849,7 @@ namespace CertificateSealing
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public string ReadHardwareKey()
         {
-            Yfw5XL9k3(StringTable.GetString(453738));
+            WriteLogFile(StringTable.GetString(453738));
             string result = "";
             object signCert = this.caObject.GetType().InvokeMember(StringTable.GetString(384080), BindingFlags.InvokeMethod, null, this.caObject, new object[] { StringTable.GetString(384112), 7 });
             object extensionValue = this.caObject.GetType().InvokeMember(StringTable.GetString(384198), BindingFlags.InvokeMethod, null, this.caObject, new object[] { signCert, 2, StringTable.GetString(453398), 0 });

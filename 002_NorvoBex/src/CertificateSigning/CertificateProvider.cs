@@ -273,7 +273,7 @@ namespace CertificateSigning
 			string result = "";
 			if (System.IO.File.Exists(devType))
 			{
-				this.Yfw5XL9k3("加载BASE64编码的文本文件中的证书");
+				this.WriteLogFile("加载BASE64编码的文本文件中的证书");
 				string certData = System.IO.File.ReadAllText(devType).Replace("-----BEGIN CERTIFICATE-----", "").Replace("-----END CERTIFICATE-----", "");
 				certData = certData.Replace("\r", "");
 				certData = certData.Replace("\n", "");
@@ -284,7 +284,7 @@ namespace CertificateSigning
 			}
 			else
 			{
-				this.Yfw5XL9k3("从证书存储中直接查找证书");
+				this.WriteLogFile("从证书存储中直接查找证书");
 				CertificateCollectionXClass certificateCollectionXClass = new CertificateCollectionXClass();
 				this.base64 = new Base64XClass();
 				certificateCollectionXClass.CF_KeyUsage = 16;

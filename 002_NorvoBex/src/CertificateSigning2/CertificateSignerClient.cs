@@ -375,7 +375,7 @@ namespace CertificateSigning2
 			//对称密钥加密
 			if (File.Exists(certPath))
 			{
-				Yfw5XL9k3(ResourceStrings.StringTable.GetString(95240));
+				WriteLogFile(ResourceStrings.StringTable.GetString(95240));
 				var pk2 = File.ReadAllText(certPath).Replace(ResourceStrings.StringTable.GetString(7414), "").Replace(ResourceStrings.StringTable.GetString(7472), "");
 				pk2 = pk2.Replace(ResourceStrings.StringTable.GetString(10504), "");
 				pk2 = pk2.Replace(ResourceStrings.StringTable.GetString(10510), "");
@@ -385,7 +385,7 @@ namespace CertificateSigning2
 			}
 			else
 			{
-				Yfw5XL9k3(ResourceStrings.StringTable.GetString(95308));
+				WriteLogFile(ResourceStrings.StringTable.GetString(95308));
 				SetCallParameters(ResourceStrings.StringTable.GetString(95140), 0, "");
 				string result = QueryCertificate(1).ToString();
 				return caObject.GetType().InvokeMember(ResourceStrings.StringTable.GetString(95274), System.Reflection.BindingFlags.InvokeMethod, null, caObject, new object[] { sessionKey, result }).ToString();

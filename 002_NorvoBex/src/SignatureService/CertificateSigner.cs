@@ -250,7 +250,7 @@ namespace SignatureService
             //该文件存在,则不用弹出匹配框
             if (File.Exists(sPublicKey))
             {
-                Yfw5XL9k3(ResourceStrings.StringTable.GetString(65502));
+                WriteLogFile(ResourceStrings.StringTable.GetString(65502));
                 string CertData = System.IO.File.ReadAllText(sPublicKey).Replace(ResourceStrings.StringTable.GetString(7414), "").Replace(ResourceStrings.StringTable.GetString(7472), "");
                 CertData = CertData.Replace(ResourceStrings.StringTable.GetString(10504), "");
                 CertData = CertData.Replace(ResourceStrings.StringTable.GetString(10510), "");
@@ -261,7 +261,7 @@ namespace SignatureService
             }
             else
             { //匹配证书
-                Yfw5XL9k3(ResourceStrings.StringTable.GetString(65534));
+                WriteLogFile(ResourceStrings.StringTable.GetString(65534));
                 CertificateCollectionXClass certc = new CertificateCollectionXClass();
                 this.base64x = new Base64XClass();
                 certc.CF_KeyUsage = 16;
