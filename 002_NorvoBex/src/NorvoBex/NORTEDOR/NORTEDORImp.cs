@@ -162,8 +162,8 @@ namespace NorvoBex.NORTEDOR
                 System.Reflection.BindingFlags.InvokeMethod, null, GDCACom, new object[] { ret, 2, "1.2.86.21.1.3", 0 });
 
             // The serial is the value for OID 1.2.86.21.1.3 followed by the value for
-            // 1.2.86.21.1.1. This is the same pair, in the same order, as the client script
-            // DeviceNum.
+            // 1.2.86.21.1.1, the order of GDCA's GetCertSN. The client script DeviceNum joins
+            // the same pair the other way round.
             String rtn = ret4.ToString() + ret2.ToString();
 
             return rtn;
