@@ -50,7 +50,7 @@ namespace NorvoBex.DALRAVEX
         public override string DataVerifyOnServer(string OrgDate, string Cer, string Ds)
         {
             WriteLog(LogLevel.Info, "示例单位服务器验签：原文为：" + OrgDate + "签名证书为：" + Cer + "签名值为： " + Ds);
-            return "0";
+            return base.DataVerifyOnServer(OrgDate, Cer, Ds);
         }
 
         public override StringBuilder EpClientJS()
