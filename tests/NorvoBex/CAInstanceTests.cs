@@ -116,13 +116,17 @@ public class CAInstanceTests
     }
 
     // EpDataVerify gives the CA's server verdict ("0" valid): CAs that do not verify on the
-    // server accept, CAs whose verifier cannot be created answer "1", and the SVS-based CAs
-    // report the module they miss.
+    // server accept, CAs whose verifier cannot be created or that are handed a malformed
+    // signature answer "1", DALRAVEX verifies as NETCA_JG does, and the SVS-based CAs report the
+    // module they miss.
     [Theory]
     [InlineData(CACategory.JLYCCA, "0")]
     [InlineData(CACategory.QUAMERIA, "0")]
     [InlineData(CACategory.DORTENIA, "1")]
     [InlineData(CACategory.NETCA_JG, "1")]
+    [InlineData(CACategory.DALRAVEX, "1")]
+    [InlineData(CACategory.GDZQCA, "1")]
+    [InlineData(CACategory.SDLCCA, "1")]
     [InlineData(CACategory.HBXNCA, "Interop.SVS_S_SDK_COMLib.dll")]
     [InlineData(CACategory.HBESCA, "Interop.SVS_S_SDK_COMLib.dll")]
     public void EpDataVerify_GivesTheCAsServerVerdict(CACategory type, string verdict)

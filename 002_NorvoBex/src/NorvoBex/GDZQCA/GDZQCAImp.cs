@@ -228,7 +228,7 @@ namespace NorvoBex.GDZQCA
 
                 // A null result gives "0", a result equal to 1 also gives "0", and any other
                 // integer gives "1". A result that cannot be converted to Int32 throws and is
-                // caught, which also gives "0".
+                // caught, which gives "1".
                 if (ret == null)
                 {
                     return "0";
@@ -241,7 +241,7 @@ namespace NorvoBex.GDZQCA
             }
             catch (Exception)
             {
-                return "0";
+                return "1";
             }
         }
 

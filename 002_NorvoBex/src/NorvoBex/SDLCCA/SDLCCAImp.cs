@@ -134,7 +134,7 @@ namespace NorvoBex.SDLCCA
                 int isok = psvsapi.P7Verify(signeddata);
                 if (Convert.ToBoolean(isok)) return "0";
                 return "1";
-            }catch (Exception ex) { return "0"; }
+            }catch (Exception ex) { return "1"; }
         }
 
         public override string GetCertEncrypt()
