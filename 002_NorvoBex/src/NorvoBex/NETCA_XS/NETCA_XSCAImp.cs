@@ -178,7 +178,7 @@ namespace NorvoBex.NETCA_XS
             try
             {
                 string CertType = CryptoAgent.GetType().InvokeMember("GetSignCertInfo", System.Reflection.BindingFlags.InvokeMethod, null, CryptoAgent, new object[] { "CertType" }).ToString();
-                object result = CryptoAgent.GetType().InvokeMember("VerifyMsgSignaturePKCS7Detached", System.Reflection.BindingFlags.InvokeMethod, null, CryptoAgent, new object[] { StrDs, CertType });
+                object result = CryptoAgent.GetType().InvokeMember("VerifyMsgSignaturePKCS7Detached", System.Reflection.BindingFlags.InvokeMethod, null, CryptoAgent, new object[] { StrDs, CertType, strOrgData });
                 if (Convert.ToBoolean(result))
                     return "1";
                 else
@@ -199,7 +199,7 @@ namespace NorvoBex.NETCA_XS
                     CryptoAgent = Activator.CreateInstance(jsax);
                 }
                 string CertType = CryptoAgent.GetType().InvokeMember("GetSignCertInfo", System.Reflection.BindingFlags.InvokeMethod, null, CryptoAgent, new object[] { "CertType" }).ToString();
-                object result = CryptoAgent.GetType().InvokeMember("VerifyMsgSignaturePKCS7Detached", System.Reflection.BindingFlags.InvokeMethod, null, CryptoAgent, new object[] { Ds, CertType });
+                object result = CryptoAgent.GetType().InvokeMember("VerifyMsgSignaturePKCS7Detached", System.Reflection.BindingFlags.InvokeMethod, null, CryptoAgent, new object[] { Ds, CertType, OrgDate });
                 if (Convert.ToBoolean(result))
                     return "0";
                 else
