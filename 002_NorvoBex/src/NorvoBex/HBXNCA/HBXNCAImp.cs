@@ -226,7 +226,7 @@ namespace NorvoBex.HBXNCA
                     throw new Exception("CA模块函数丢失，请检查。");
                 }
                 Object res = aMethodInfo.Invoke(ComObj, args2);
-                if (res != null)
+                if (res is bool ? (bool)res : Convert.ToInt32(res) == 0)
                 {
                     return "0";
                 }

@@ -249,7 +249,7 @@ namespace NorvoBex.HBXYCA
                     throw new Exception("CA模块函数丢失，请检查。");
                 }
                 object obj3 = mi.Invoke(instance, objectList3);
-                if (obj3 != null)
+                if (obj3 is bool ? (bool)obj3 : Convert.ToInt32(obj3) == 0)
                 {
                     return "0";
                 }
