@@ -20,14 +20,13 @@ namespace DetectionTool.Controls
         {
             Type objType = null;
             // Type.GetTypeFromCLSID does not throw when the CLSID is unregistered; CreateInstance
-            // then fails outside the try below, so that exception reaches the caller instead of
-            // the message box.
+            // then fails inside the try below, so the message box shows it.
             objType = Type.GetTypeFromCLSID(new Guid("2B1D668B-A0D5-492F-8430-04E663D095FB"));//实例化CAP控件  		
-            // A new instance replaces GDCACom on every call; Login and Login2 use this field and
-            // throw if it is still null.
-            GDCACom = Activator.CreateInstance(objType);
             try
             {
+                // A new instance replaces GDCACom on every call; Login and Login2 use this field and
+                // throw if it is still null.
+                GDCACom = Activator.CreateInstance(objType);
                 if (Login2())
                 {
                     object object1 = null;
@@ -134,9 +133,8 @@ namespace DetectionTool.Controls
                     else
                     { 
                          NorvoBex.frmPassWord pwd = new  NorvoBex.frmPassWord();
-                         // The dialog result is not checked, so a cancelled dialog still passes
-                         // whatever passText holds.
-                         pwd.ShowDialog();
+                         // A cancelled dialog ends the login without trying a PIN.
+                         if (pwd.ShowDialog() != DialogResult.OK) return false;
                         string UKeyPwd = pwd.passText;
                         object object5 = GDCACom.GetType().InvokeMember("GDCA_Login", System.Reflection.BindingFlags.InvokeMethod, null, GDCACom, new object[] { 2, UKeyPwd});
                         if (object5.ToString() == "0")
