@@ -189,7 +189,7 @@ namespace CertificateSealing
                 return false;
             }
             NorvoBex.frmPassWord word = new NorvoBex.frmPassWord();
-            word.ShowDialog();
+            if (word.ShowDialog() != DialogResult.OK) return false;
             string passText = word.passText;
             object verifyResult = this.caObject.GetType().InvokeMember(StringTable.GetString(384028), BindingFlags.InvokeMethod, null, this.caObject, new object[] { 2, passText });
             // A wrong PIN resets the device again before reporting, so the next call starts from a

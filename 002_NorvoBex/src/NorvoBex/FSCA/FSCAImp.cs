@@ -107,9 +107,9 @@ namespace NorvoBex.FSCA
                 }
                 // 弹出对话框以输入口令
                 frmPassWord pwd = new frmPassWord();
-                // The PIN form is modal and blocks until closed. Whatever passText holds at that
-                // point, possibly empty if the user cancels, is sent to GDCA_Login unchanged.
-                pwd.ShowDialog();
+                // The PIN form is modal and blocks until closed. Whatever passText holds after OK
+                // is sent to GDCA_Login unchanged; a cancel sends nothing.
+                if (pwd.ShowDialog() != DialogResult.OK) return false;
 
                 string passText = pwd.passText;
                 // 获取口令

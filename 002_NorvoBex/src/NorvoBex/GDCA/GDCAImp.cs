@@ -95,8 +95,8 @@ namespace NorvoBex.GDCA
                 }
                 frmPassWord fPW = new frmPassWord();
                 // The dialog is modal, so the PIN is read only after the user closes it; a
-                // cancelled dialog still sends whatever passText holds.
-                fPW.ShowDialog();
+                // cancelled dialog ends the login without trying a PIN.
+                if (fPW.ShowDialog() != System.Windows.Forms.DialogResult.OK) return false;
 
                 string pass = fPW.passText;
                 // Slot 2 is the same value passed to GDCA_isLogin, and the result counts as

@@ -124,10 +124,10 @@ namespace NorvoBex.NORTEDOR
                     return false;
                 }
 
-                // The PIN comes from a modal form. Whatever passText holds after the dialog closes
-                // is sent as is, including an empty value if the user typed nothing.
+                // The PIN comes from a modal form. Whatever passText holds after OK is sent as
+                // is, including an empty value if the user typed nothing; a cancel sends nothing.
                 frmPassWord pass = new frmPassWord();
-                pass.ShowDialog();
+                if (pass.ShowDialog() != System.Windows.Forms.DialogResult.OK) return false;
                 string pswd = pass.passText;
 
                 ret2 = GDCACom.GetType().InvokeMember("GDCA_Login",

@@ -153,9 +153,9 @@ namespace NorvoBex.QDNCA
                     }
 
                     // A modal dialog that blocks the calling thread until the user closes it.
-                    // Whatever passText holds then, including an empty string, is sent as the PIN.
+                    // Whatever passText holds after OK, including an empty string, is sent as the PIN.
                     frmPassWord frmpass = new frmPassWord();
-                    frmpass.ShowDialog();
+                    if (frmpass.ShowDialog() != DialogResult.OK) return false;
                     string psstmp = frmpass.passText;
 
                     object oLoginRt = myType.InvokeMember(
