@@ -228,6 +228,8 @@ namespace NorvoBex.MELRAVEL
         public override string GetCertValidDate()
         {
             InitSCert();
+            if (AllCerts == null || AllCerts.Length == 0)
+                return "";
             object DateTo = AllCerts[0].GetType().InvokeMember("ValidTo", BindingFlags.GetProperty, null, AllCerts[0], null);
            return Convert.ToDateTime(DateTo).ToString();
         }
@@ -241,6 +243,8 @@ namespace NorvoBex.MELRAVEL
         public override string GetCertConext()
         {
             InitSCert();
+            if (AllCerts == null || AllCerts.Length == 0)
+                return "";
             object cert = AllCerts[0].GetType().InvokeMember("GetEncodedCert", BindingFlags.InvokeMethod, null, AllCerts[0], new object[] { 2 });
             return cert.ToString(); 
         }
@@ -283,6 +287,8 @@ namespace NorvoBex.MELRAVEL
         public override string GetCertEncrypt()
         {
             InitECert();
+            if (AllCerts == null || AllCerts.Length == 0)
+                return "";
             object cert = AllCerts[0].GetType().InvokeMember("GetEncodedCert", BindingFlags.InvokeMethod, null, AllCerts[0], new object[] { 2 });
             return cert.ToString();
         }

@@ -297,6 +297,8 @@ namespace NorvoBex.SCGACA
         public override string GetCertConext()
         {
             InitSCert();
+            if (AllCerts == null || AllCerts.Length == 0)
+                return "";
             Object strGetCert = AllCerts[0].GetType().InvokeMember("GetEncodedCert", System.Reflection.BindingFlags.InvokeMethod, null, AllCerts[0], new object[] { 2 });
             return strGetCert.ToString();
         }
@@ -347,6 +349,8 @@ namespace NorvoBex.SCGACA
         public override string GetCertEncrypt()
         {
             InitECert();
+            if (AllCerts == null || AllCerts.Length == 0)
+                return "";
             Object strGetCert = AllCerts[0].GetType().InvokeMember("GetEncodedCert", System.Reflection.BindingFlags.InvokeMethod, null, AllCerts[0], new object[] { 2 });
             return strGetCert.ToString();
         }
