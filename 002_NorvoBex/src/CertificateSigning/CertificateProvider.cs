@@ -222,10 +222,17 @@ namespace CertificateSigning
 
 		public override string SignData(string sourceData, short base64)
 		{
-			this.LoadSignCertificate();
-			this.userPin = this.RequestPin();
-			this.signCertificate.UserPIN = this.userPin;
-			return this.signCertificate.PKCS1String(sourceData).ToString();
+			try
+			{
+				this.LoadSignCertificate();
+				this.userPin = this.RequestPin();
+				this.signCertificate.UserPIN = this.userPin;
+				return this.signCertificate.PKCS1String(sourceData).ToString();
+			}
+			catch (Exception)
+			{
+				return "";
+			}
 		}
 
 		public override string DataVerify(string certData, string CertSzOID_X509_CERT, string signData, short CertEncodeingType, string Digest, short Base64, short DigestIsHex)
@@ -298,6 +305,7 @@ namespace CertificateSigning
 				else
 				{
 					this.encryptCertificate = certificateCollectionXClass.SelectCertificateDialog();
+					if (this.encryptCertificate == null) return "";
 					this.encryptCertificate.Quiet = 1;
 				}
 				result = this.encryptCertificate.EnvSeal(this.base64.EncodeString(PlainSessionKey));
@@ -320,6 +328,7 @@ namespace CertificateSigning
 			else
 			{
 				this.encryptCertificate = certificateCollectionXClass.SelectCertificateDialog();
+				if (this.encryptCertificate == null) return "";
 				this.encryptCertificate.Quiet = 1;
 			}
 			this.userPin = this.RequestPin();

@@ -192,11 +192,18 @@ namespace SignatureService
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public override string SignData(string sData, short sa)
         {
-            LoadSignCertificate2(); //初始化加载证书
-            this.ssUserPassword = RequestUserPin();
-            ((NetONEX.ICertificateX)m_Cert).UserPIN = this.ssUserPassword;
+            try
+            {
+                LoadSignCertificate2(); //初始化加载证书
+                this.ssUserPassword = RequestUserPin();
+                ((NetONEX.ICertificateX)m_Cert).UserPIN = this.ssUserPassword;
 
-            return ((NetONEX.ICertificateX)m_Cert).PKCS1String(sData).ToString();
+                return ((NetONEX.ICertificateX)m_Cert).PKCS1String(sData).ToString();
+            }
+            catch (Exception)
+            {
+                return "";
+            }
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public override string DataVerify(string Cit, string Cert, string SignData, short iLen, string sInData, short SignAlg, short CertType)
@@ -275,6 +282,7 @@ namespace SignatureService
                 else
                 {
                     m_CertSM4 = certc.SelectCertificateDialog();
+                    if (m_CertSM4 == null) return "";
                     ((NetONEX.ICertificateX)m_CertSM4).Quiet = 1;
                 }
                 keyConsSeal = ((NetONEX.ICertificateX)m_CertSM4).EnvSeal(this.base64x.EncodeString(sData));
@@ -297,6 +305,7 @@ namespace SignatureService
             else
             {
                 m_CertSM4 = certc.SelectCertificateDialog();
+                if (m_CertSM4 == null) return "";
                 ((NetONEX.ICertificateX)m_CertSM4).Quiet = 1;
             }
 

@@ -188,6 +188,8 @@ namespace NorvoBex.HRSZCA
                     }
                 }
             }
+            if (certobj == null)
+                return "";
             return certobj.GetType().InvokeMember("SignMessageEx",
                 System.Reflection.BindingFlags.InvokeMethod, null, certobj, new object[] { strData, 20, false }).ToString();
         }
