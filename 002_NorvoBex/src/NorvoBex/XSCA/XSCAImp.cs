@@ -143,11 +143,10 @@ namespace NorvoBex.XSCA
                     }
                     else
                     {
-                        // Takes the text between the last "G=" and the last ",OU=", with no space
-                        // before OU. The client script searches for ", OU=", so the two cut at
-                        // different separators.
+                        // Takes the text between the last "G=" and the last ", OU=", the same
+                        // separator the client script cuts at.
                         int start = DN.LastIndexOf("G=") + 2;
-                        unitname = DN.Substring(start, DN.LastIndexOf(",OU=") - start);
+                        unitname = DN.Substring(start, DN.LastIndexOf(", OU=") - start);
                     }
                 }
             return unitname;
