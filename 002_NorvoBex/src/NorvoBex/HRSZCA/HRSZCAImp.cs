@@ -126,6 +126,8 @@ namespace NorvoBex.HRSZCA
         //取证书有效期
         public override string GetCertValidDate()
         {
+            if (certobj == null)
+                return "";
             string strDate = certobj.GetType().InvokeMember("ValidTo", System.Reflection.BindingFlags.GetProperty, null, certobj, null).ToString();
             strDate = strDate.Replace(" GMT+0800 (中国标准时间)", " ");//ValidTo等与JS WebCtrl里面的Data返回值一致；
             DateTime certvaliddate = DateTime.Parse(strDate);
@@ -135,6 +137,8 @@ namespace NorvoBex.HRSZCA
         //取证书属性
         public override string GetCertDN(string WhichDN)
         {
+            if (certobj == null)
+                return "";
             return certobj.GetType().InvokeMember("Issuer", System.Reflection.BindingFlags.GetProperty, null, certobj, null).ToString();
         }
 
